@@ -10,6 +10,7 @@ using TORSATRA.Data;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Data.SqlClient;
 using System.Data;
+using CommandType = System.Data.CommandType;
 
 namespace TORSATRA.Controllers
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using CommandType = System.Data.CommandType;
 using System.Linq;
 using System.Threading.Tasks;
 using TORSATRA.Data;

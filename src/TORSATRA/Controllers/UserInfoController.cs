@@ -7,6 +7,7 @@ using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.EntityFrameworkCore;
 using TORSATRA.Data;
 using System.Data;
+using CommandType = System.Data.CommandType;
 using Microsoft.Data.SqlClient;
 using Microsoft.AspNetCore.Http;
 using System.Security.Cryptography;

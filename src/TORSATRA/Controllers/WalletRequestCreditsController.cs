@@ -8,6 +8,7 @@ using TORSATRA.Data;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Data.SqlClient;
 using System.Data;
+using CommandType = System.Data.CommandType;
 using Microsoft.AspNetCore.Authorization;
 
 namespace TORSATRA.Controllers {
@@ -67,7 +68,7 @@ namespace TORSATRA.Controllers {
             var da = new DataAccess();
             da.ProccessNoneQuery("sp_DeleteAllUserMLMGiftCalcData", new SqlParameter[] {
                     new SqlParameter("userid",SharedLogic.GetUserId(User)),
-                }, commandType: CommandType.StoredProcedure);
+                }, ct: CommandType.StoredProcedure);
             return RedirectToAction("Index");
         }
 
@@ -86,7 +87,7 @@ namespace TORSATRA.Controllers {
                     new SqlParameter("userid",SharedLogic.GetUserId(User)),
                     new SqlParameter("touserid",toUserId),
                     new SqlParameter("amount",amount),
-                }, commandType: CommandType.StoredProcedure);
+                }, ct: CommandType.StoredProcedure);
             return RedirectToAction("Index");
         }
 

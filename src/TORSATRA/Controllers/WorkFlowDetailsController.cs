@@ -6,6 +6,7 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using System.Collections.Generic;
 using System.Data;
+using CommandType = System.Data.CommandType;
 using System.Linq;
 using System.Threading.Tasks;
 

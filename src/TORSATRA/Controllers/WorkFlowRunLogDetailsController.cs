@@ -7,7 +7,6 @@ using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.EntityFrameworkCore;
 using TORSATRA.Data;
 using Microsoft.AspNetCore.Authorization;
-using TORSATRA.Business;
 using Microsoft.Extensions.Configuration;
 
 namespace TORSATRA.Controllers

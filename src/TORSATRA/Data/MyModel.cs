@@ -1,4 +1,3 @@
-using TORSATRA.Controllers.Mobile.Version3;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.Data.SqlClient;
 using Microsoft.EntityFrameworkCore;

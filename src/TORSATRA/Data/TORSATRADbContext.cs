@@ -9,7 +9,6 @@
  * and role clusters.
  */
 using Microsoft.EntityFrameworkCore;
-using TORSATRA.Model;
 
 namespace TORSATRA.Data
 {

@@ -1,0 +1,17 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace TORSATRA.Data
+{
+    /// <summary>
+    /// An academy document.
+    /// </summary>
+    public class AcademyDoc
+    {
+        [DatabaseGenerated(DatabaseGeneratedOption.Identity)]
+        public int AcademyDocId { get; set; }
+        public string Title { get; set; }
+    }
+}

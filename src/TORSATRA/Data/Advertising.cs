@@ -1,0 +1,17 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace TORSATRA.Data
+{
+    /// <summary>
+    /// An advertisement.
+    /// </summary>
+    public class Advertising
+    {
+        [DatabaseGenerated(DatabaseGeneratedOption.Identity)]
+        public int AdvertisingId { get; set; }
+        public string Title { get; set; }
+    }
+}

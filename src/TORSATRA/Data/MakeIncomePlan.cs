@@ -1,0 +1,17 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace TORSATRA.Data
+{
+    /// <summary>
+    /// A make-income plan.
+    /// </summary>
+    public class MakeIncomePlan
+    {
+        [DatabaseGenerated(DatabaseGeneratedOption.Identity)]
+        public int MakeIncomePlanId { get; set; }
+        public string Title { get; set; }
+    }
+}

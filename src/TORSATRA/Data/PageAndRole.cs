@@ -1,0 +1,19 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace TORSATRA.Data
+{
+    /// <summary>
+    /// A page that a role may open.
+    /// </summary>
+    public class PageAndRole
+    {
+        [DatabaseGenerated(DatabaseGeneratedOption.Identity)]
+        public int PageAndRoleId { get; set; }
+        public string RoleId { get; set; }
+        public string PageName { get; set; }
+        public virtual AspNetRole CurrentAspNetRole { get; set; }
+    }
+}

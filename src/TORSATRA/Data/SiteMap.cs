@@ -1,0 +1,17 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace TORSATRA.Data
+{
+    /// <summary>
+    /// A site map entry.
+    /// </summary>
+    public class SiteMap
+    {
+        [DatabaseGenerated(DatabaseGeneratedOption.Identity)]
+        public int SiteMapId { get; set; }
+        public string Url { get; set; }
+    }
+}
