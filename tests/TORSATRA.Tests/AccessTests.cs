@@ -1,26 +1,37 @@
 using System.Net;
 using System.Threading.Tasks;
-using Microsoft.AspNetCore.Mvc.Testing;
 using Xunit;
 
 namespace TORSATRA.Tests
 {
-    public class AccessTests : IClassFixture<WebApplicationFactory<Program>>
+    [Collection("site")]
+    public class AccessTests
     {
-        private readonly WebApplicationFactory<Program> _factory;
+        private readonly SiteFixture _site;
 
-        public AccessTests(WebApplicationFactory<Program> factory)
+        public AccessTests(SiteFixture site)
         {
-            _factory = factory;
+            _site = site;
         }
 
         [Fact]
         public async Task AnonymousAdminPageRedirectsToSignIn()
         {
-            var client = _factory.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
-            var response = await client.GetAsync("/VoucherStatus");
+            var response = await _site.NewClient().GetAsync("/VoucherStatus");
             Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
             Assert.StartsWith("/Identity/Account/Login", response.Headers.Location.AbsolutePath);
+        }
+
+        [Fact]
+        public async Task WrongPasswordIsRefused()
+        {
+            var response = await _site.NewClient().PostFormAsync("/Identity/Account/Login", "/Identity/Account/Login", new System.Collections.Generic.Dictionary<string, string>
+            {
+                ["Input.Email"] = SiteFixture.AdminUser,
+                ["Input.Password"] = "wrong-password",
+            });
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Contains("Invalid login attempt", await response.Content.ReadAsStringAsync());
         }
     }
 }

@@ -413,35 +413,6 @@ CREATE TABLE [tblWorkFlowType] (
 );
 GO
 
-CREATE TABLE [Transaction] (
-    [TransactionId] bigint NOT NULL IDENTITY,
-    [Amount] bigint NOT NULL,
-    [ExtraAmount] bigint NOT NULL,
-    [ExtraAmountTitle] nvarchar(max) NULL,
-    [BankAndTerminal] nvarchar(max) NULL,
-    [DateAdded] datetime2 NULL,
-    [ResponseDate] datetime2 NULL,
-    [FromPhoneNumber] bigint NULL,
-    [ToPhoneNumber] bigint NULL,
-    [IsNet] bit NULL,
-    [OpratorId] int NULL,
-    [SimTypeId] int NULL,
-    [PaymentStatus] nvarchar(max) NULL,
-    [ProductStatus] nvarchar(max) NULL,
-    [ProductType] nvarchar(max) NULL,
-    [Product_CartId] bigint NULL,
-    [ReferenceNumber] nvarchar(max) NULL,
-    [TraceNumber] nvarchar(max) NULL,
-    [TransactionType] nvarchar(max) NULL,
-    [WorkFlowRunId] bigint NULL,
-    [UserName] nvarchar(max) NULL,
-    [Email] nvarchar(max) NULL,
-    [Name] nvarchar(max) NULL,
-    [LastName] nvarchar(max) NULL,
-    CONSTRAINT [PK_Transaction] PRIMARY KEY ([TransactionId])
-);
-GO
-
 CREATE TABLE [tblPageAndRole] (
     [PageAndRoleId] int NOT NULL IDENTITY,
     [RoleId] nvarchar(450) NULL,
