@@ -92,7 +92,7 @@ namespace TORSATRA.Controllers
         // For more details, see http://go.microsoft.com/fwlink/?LinkId=317598.
         [HttpPost]
         [ValidateAntiForgeryToken]
-        public async Task<IActionResult> Create([Bind("DatabaseRunLogDetailsId,DatabaseRunLogId,InputData,ResultData,Status,CommandTypeId,WorkFlowRunLogId")] DatabaseRunLogDetails databaseRunLogDetails)
+        public async Task<IActionResult> Create([Bind("DatabaseRunLogDetailsId,DatabaseRunLogId,InputData,ResultData,Status,CommandTypeId,WorkFlowRunLogDetailsId")] DatabaseRunLogDetails databaseRunLogDetails)
         {
             // On a valid post the entity is inserted and the user is sent back to the short list;
             // otherwise the drop-downs must be rebuilt because ViewData does not survive the round
@@ -137,7 +137,7 @@ namespace TORSATRA.Controllers
         // For more details, see http://go.microsoft.com/fwlink/?LinkId=317598.
         [HttpPost]
         [ValidateAntiForgeryToken]
-        public async Task<IActionResult> Edit(long id, [Bind("DatabaseRunLogDetailsId,DatabaseRunLogId,InputData,ResultData,Status,CommandTypeId,WorkFlowRunLogId")] DatabaseRunLogDetails databaseRunLogDetails)
+        public async Task<IActionResult> Edit(long id, [Bind("DatabaseRunLogDetailsId,DatabaseRunLogId,InputData,ResultData,Status,CommandTypeId,WorkFlowRunLogDetailsId")] DatabaseRunLogDetails databaseRunLogDetails)
         {
             // The route id and the posted key must match, so a form posted to a different entry's
             // URL is rejected.

@@ -88,10 +88,10 @@ namespace TORSATRA.Controllers
         // For more details, see http://go.microsoft.com/fwlink/?LinkId=317598.
         [HttpPost]
         [ValidateAntiForgeryToken]
-        public async Task<IActionResult> Create([Bind("DatabaseRunLogId,DatabaseId,CommandId,CreateDate,ResposeDate,WorkFlowRunLogId")] DatabaseRunLog databaseRunLog)
+        public async Task<IActionResult> Create([Bind("DatabaseRunLogId,DatabaseId,CommandId,CreateDate,ResponseDate,WorkFlowRunLogId")] DatabaseRunLog databaseRunLog)
         {
             // Dates come from the posted form as they are; nothing here fills CreateDate or
-            // ResposeDate.
+            // ResponseDate.
             if (ModelState.IsValid)
             {
                 _context.Add(databaseRunLog);
@@ -132,7 +132,7 @@ namespace TORSATRA.Controllers
         // For more details, see http://go.microsoft.com/fwlink/?LinkId=317598.
         [HttpPost]
         [ValidateAntiForgeryToken]
-        public async Task<IActionResult> Edit(long id, [Bind("DatabaseRunLogId,DatabaseId,CommandId,CreateDate,ResposeDate,WorkFlowRunLogId")] DatabaseRunLog databaseRunLog)
+        public async Task<IActionResult> Edit(long id, [Bind("DatabaseRunLogId,DatabaseId,CommandId,CreateDate,ResponseDate,WorkFlowRunLogId")] DatabaseRunLog databaseRunLog)
         {
             // Protects against a body whose key disagrees with the URL being edited.
             if (id != databaseRunLog.DatabaseRunLogId)

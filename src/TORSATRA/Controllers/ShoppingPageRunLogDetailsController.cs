@@ -90,9 +90,7 @@ namespace TORSATRA.Controllers
             }
             ViewData["ShoppingPageId"] = new SelectList(_context.ShoppingPage, "ShoppingPageId", "Name", shoppingPageRunLogDetails.ShoppingPageId);
             ViewData["ShoppingPageRunLogId"] = new SelectList(_context.ShoppingPageRunLogs, "ShoppingPageRunLogId", "ShoppingPageRunLogId", shoppingPageRunLogDetails.ShoppingPageRunLogId);
-            // The preselected value is this row's own id, not WorkFlowRunLogDetailsId, so the step
-            // list only preselects when the two ids happen to match.
-            ViewData["ShoppingPageRunLogDetailsId"] = new SelectList(_context.WorkFlowRunLogDetailses, "WorkFlowRunLogDetailsId", "WorkFlowRunLogDetailsId", shoppingPageRunLogDetails.ShoppingPageRunLogDetailsId);
+            ViewData["ShoppingPageRunLogDetailsId"] = new SelectList(_context.WorkFlowRunLogDetailses, "WorkFlowRunLogDetailsId", "WorkFlowRunLogDetailsId", shoppingPageRunLogDetails.WorkFlowRunLogDetailsId);
             return View(shoppingPageRunLogDetails);
         }
 
@@ -112,7 +110,7 @@ namespace TORSATRA.Controllers
             }
             ViewData["ShoppingPageId"] = new SelectList(_context.ShoppingPage, "ShoppingPageId", "Name", shoppingPageRunLogDetails.ShoppingPageId);
             ViewData["ShoppingPageRunLogId"] = new SelectList(_context.ShoppingPageRunLogs, "ShoppingPageRunLogId", "ShoppingPageRunLogId", shoppingPageRunLogDetails.ShoppingPageRunLogId);
-            ViewData["ShoppingPageRunLogDetailsId"] = new SelectList(_context.WorkFlowRunLogDetailses, "WorkFlowRunLogDetailsId", "WorkFlowRunLogDetailsId", shoppingPageRunLogDetails.ShoppingPageRunLogDetailsId);
+            ViewData["ShoppingPageRunLogDetailsId"] = new SelectList(_context.WorkFlowRunLogDetailses, "WorkFlowRunLogDetailsId", "WorkFlowRunLogDetailsId", shoppingPageRunLogDetails.WorkFlowRunLogDetailsId);
             return View(shoppingPageRunLogDetails);
         }
 
@@ -156,7 +154,7 @@ namespace TORSATRA.Controllers
             }
             ViewData["ShoppingPageId"] = new SelectList(_context.ShoppingPage, "ShoppingPageId", "Name", shoppingPageRunLogDetails.ShoppingPageId);
             ViewData["ShoppingPageRunLogId"] = new SelectList(_context.ShoppingPageRunLogs, "ShoppingPageRunLogId", "ShoppingPageRunLogId", shoppingPageRunLogDetails.ShoppingPageRunLogId);
-            ViewData["ShoppingPageRunLogDetailsId"] = new SelectList(_context.WorkFlowRunLogDetailses, "WorkFlowRunLogDetailsId", "WorkFlowRunLogDetailsId", shoppingPageRunLogDetails.ShoppingPageRunLogDetailsId);
+            ViewData["ShoppingPageRunLogDetailsId"] = new SelectList(_context.WorkFlowRunLogDetailses, "WorkFlowRunLogDetailsId", "WorkFlowRunLogDetailsId", shoppingPageRunLogDetails.WorkFlowRunLogDetailsId);
             return View(shoppingPageRunLogDetails);
         }
 
