@@ -1,5 +1,5 @@
 -- TORSATRA database schema, seed rows: the lookup ids that the enums in SharedLogic.cs name, the system
--- transaction types 1-6, the admin role that AdminRoleNeedeController checks and one admin account
+-- transaction types 1-6, one product type, the admin role that AdminRoleNeedeController checks and one admin account
 -- (admin@torsatra.local, password Admin#12345; change it after the first sign-in).
 
 SET IDENTITY_INSERT [tblParamType] ON;
@@ -86,6 +86,10 @@ INSERT INTO [tblTransactionType] ([TransactionTypeId], [Title]) VALUES (4, N'پ�
 INSERT INTO [tblTransactionType] ([TransactionTypeId], [Title]) VALUES (5, N'افزایش اعتبار');
 INSERT INTO [tblTransactionType] ([TransactionTypeId], [Title]) VALUES (6, N'خرید B2B');
 SET IDENTITY_INSERT [tblTransactionType] OFF;
+GO
+
+-- One product type, so that the pages that list product types (MLM plans) have one to offer.
+INSERT INTO [tblTransactionProductType] ([Title]) VALUES (N'شارژ');
 GO
 
 INSERT INTO [AspNetRoles] ([Id], [Name], [NormalizedName], [ConcurrencyStamp])
