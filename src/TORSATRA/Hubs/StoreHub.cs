@@ -107,14 +107,14 @@ namespace TORSATRA.Hubs
 
 	    private async Task<string> getUserIdAsync()
 	    {
-	        if (_accessor.HttpContext.User.Identity.IsAuthenticated)
+	        if (Context.GetHttpContext().User.Identity.IsAuthenticated)
 	        {
-	            return _accessor.HttpContext.User.FindFirstValue(ClaimTypes.NameIdentifier);
+	            return Context.GetHttpContext().User.FindFirstValue(ClaimTypes.NameIdentifier);
 	        }
 
-	        var headerToken = _accessor.HttpContext.Request.Headers["Token"];
-	        var headerUserName = _accessor.HttpContext.Request.Headers["UserName"];
-	        var HeaderUserId = _accessor.HttpContext.Request.Headers["UserId"];
+	        var headerToken = Context.GetHttpContext().Request.Headers["Token"];
+	        var headerUserName = Context.GetHttpContext().Request.Headers["UserName"];
+	        var HeaderUserId = Context.GetHttpContext().Request.Headers["UserId"];
 	        _logger.LogInformation("ConnectionHub-getUserId=>headerUserName:{0},UserId:{1}", headerUserName, HeaderUserId);
 	        string value = "";
 	        MobileLoginData mobileLoginData = null;
