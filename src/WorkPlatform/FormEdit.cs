@@ -26,7 +26,7 @@ namespace WorkPlatform
         private Button buttonClose;
         private Button buttonSave;
 
-        private Label labelInfo;
+        private System.Windows.Forms.Label labelInfo;
         private PictureBox pictureBoxInfo;
 
         /// <summary>

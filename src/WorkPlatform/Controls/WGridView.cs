@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
 using System.ComponentModel;
-using Common;
+using static WorkPlatform.Common;
 
 
 namespace WorkPlatform.Controls
