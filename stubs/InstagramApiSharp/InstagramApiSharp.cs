@@ -31,11 +31,7 @@ namespace InstagramApiSharp.Classes
 
     public enum InstaLoginResult
     {
-        Success,
-        BadPassword,
-        InvalidUser,
-        TwoFactorRequired,
-        Exception,
+        Failed,
         ChallengeRequired
     }
 
@@ -65,29 +61,25 @@ namespace InstagramApiSharp.Classes
 
     public interface IRequestDelay
     {
-        bool Exist { get; }
         void Enable();
         void Disable();
     }
 
     public class RequestDelay : IRequestDelay
     {
-        private RequestDelay(int min, int max)
+        private RequestDelay()
         {
-            Min = min;
-            Max = max;
-            Exist = true;
         }
 
-        public int Min { get; }
-        public int Max { get; }
-        public bool Exist { get; private set; }
+        public static IRequestDelay FromSeconds(int min, int max) => new RequestDelay();
 
-        public static IRequestDelay FromSeconds(int min, int max) => new RequestDelay(min, max);
+        public void Enable()
+        {
+        }
 
-        public void Enable() => Exist = true;
-
-        public void Disable() => Exist = false;
+        public void Disable()
+        {
+        }
     }
 }
 
@@ -95,11 +87,6 @@ namespace InstagramApiSharp.Logger
 {
     public enum LogLevel
     {
-        None,
-        Exceptions,
-        Info,
-        Request,
-        Response,
         All
     }
 
@@ -111,10 +98,7 @@ namespace InstagramApiSharp.Logger
     {
         public DebugLogger(LogLevel logLevel)
         {
-            LogLevel = logLevel;
         }
-
-        public LogLevel LogLevel { get; }
     }
 }
 
@@ -135,15 +119,12 @@ namespace InstagramApiSharp.API
     {
         public InstaApi(UserSessionData user)
         {
-            User = user;
         }
-
-        public UserSessionData User { get; }
 
         public bool IsUserAuthenticated => false;
 
         public Task<IResult<InstaLoginResult>> LoginAsync(bool isNewLogin = true) =>
-            Task.FromResult<IResult<InstaLoginResult>>(new Result<InstaLoginResult>(false, InstaLoginResult.Exception));
+            Task.FromResult<IResult<InstaLoginResult>>(new Result<InstaLoginResult>(false, InstaLoginResult.Failed));
 
         public Task<IResult<InstaChallengeRequireVerifyMethod>> GetChallengeRequireVerifyMethodAsync() =>
             Task.FromResult<IResult<InstaChallengeRequireVerifyMethod>>(new Result<InstaChallengeRequireVerifyMethod>(false, null));

@@ -21,7 +21,7 @@ namespace TORSATRA.Controllers
 
         public override void OnActionExecuting(ActionExecutingContext context)
         {
-            if (!User.Identity.IsAuthenticated || !User.IsInRole(AdminRole))
+            if (!User.IsInRole(AdminRole))
             {
                 context.Result = Challenge();
                 return;

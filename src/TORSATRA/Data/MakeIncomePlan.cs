@@ -1,6 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 
 namespace TORSATRA.Data
@@ -12,6 +9,5 @@ namespace TORSATRA.Data
     {
         [DatabaseGenerated(DatabaseGeneratedOption.Identity)]
         public int MakeIncomePlanId { get; set; }
-        public string Title { get; set; }
     }
 }

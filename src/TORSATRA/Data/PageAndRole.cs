@@ -1,6 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 
 namespace TORSATRA.Data
@@ -13,7 +10,6 @@ namespace TORSATRA.Data
         [DatabaseGenerated(DatabaseGeneratedOption.Identity)]
         public int PageAndRoleId { get; set; }
         public string RoleId { get; set; }
-        public string PageName { get; set; }
         public virtual AspNetRole CurrentAspNetRole { get; set; }
     }
 }

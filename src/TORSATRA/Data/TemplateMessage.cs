@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 
 namespace TORSATRA.Data
@@ -12,8 +10,6 @@ namespace TORSATRA.Data
     {
         [DatabaseGenerated(DatabaseGeneratedOption.Identity)]
         public int TemplateMessageId { get; set; }
-        public string Title { get; set; }
-        public string Body { get; set; }
         public ICollection<Message> Messages { get; set; }
     }
 }

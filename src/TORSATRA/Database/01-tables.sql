@@ -102,28 +102,24 @@ GO
 
 CREATE TABLE [tblAcademyAparat] (
     [AcademyAparatId] int NOT NULL IDENTITY,
-    [Title] nvarchar(max) NULL,
     CONSTRAINT [PK_tblAcademyAparat] PRIMARY KEY ([AcademyAparatId])
 );
 GO
 
 CREATE TABLE [tblAcademyDoc] (
     [AcademyDocId] int NOT NULL IDENTITY,
-    [Title] nvarchar(max) NULL,
     CONSTRAINT [PK_tblAcademyDoc] PRIMARY KEY ([AcademyDocId])
 );
 GO
 
 CREATE TABLE [tblAcademyExam] (
     [AcademyExamId] int NOT NULL IDENTITY,
-    [Title] nvarchar(max) NULL,
     CONSTRAINT [PK_tblAcademyExam] PRIMARY KEY ([AcademyExamId])
 );
 GO
 
 CREATE TABLE [tblAdvertising] (
     [AdvertisingId] int NOT NULL IDENTITY,
-    [Title] nvarchar(max) NULL,
     CONSTRAINT [PK_tblAdvertising] PRIMARY KEY ([AdvertisingId])
 );
 GO
@@ -159,14 +155,12 @@ GO
 
 CREATE TABLE [tblIncomeGeneration] (
     [IncomeGenerationId] int NOT NULL IDENTITY,
-    [Title] nvarchar(max) NULL,
     CONSTRAINT [PK_tblIncomeGeneration] PRIMARY KEY ([IncomeGenerationId])
 );
 GO
 
 CREATE TABLE [tblMakeIncomePlan] (
     [MakeIncomePlanId] int NOT NULL IDENTITY,
-    [Title] nvarchar(max) NULL,
     CONSTRAINT [PK_tblMakeIncomePlan] PRIMARY KEY ([MakeIncomePlanId])
 );
 GO
@@ -213,7 +207,6 @@ GO
 
 CREATE TABLE [tblNews] (
     [NewsId] int NOT NULL IDENTITY,
-    [Title] nvarchar(max) NULL,
     CONSTRAINT [PK_tblNews] PRIMARY KEY ([NewsId])
 );
 GO
@@ -227,7 +220,6 @@ GO
 
 CREATE TABLE [tblPartnerCompanies] (
     [PartnerCompaniesId] int NOT NULL IDENTITY,
-    [Title] nvarchar(max) NULL,
     CONSTRAINT [PK_tblPartnerCompanies] PRIMARY KEY ([PartnerCompaniesId])
 );
 GO
@@ -249,7 +241,6 @@ GO
 
 CREATE TABLE [tblSiteMap] (
     [SiteMapId] int NOT NULL IDENTITY,
-    [Url] nvarchar(max) NULL,
     CONSTRAINT [PK_tblSiteMap] PRIMARY KEY ([SiteMapId])
 );
 GO
@@ -313,8 +304,6 @@ GO
 
 CREATE TABLE [tblTemplateMessage] (
     [TemplateMessageId] int NOT NULL IDENTITY,
-    [Title] nvarchar(max) NULL,
-    [Body] nvarchar(max) NULL,
     CONSTRAINT [PK_tblTemplateMessage] PRIMARY KEY ([TemplateMessageId])
 );
 GO
@@ -416,7 +405,6 @@ GO
 CREATE TABLE [tblPageAndRole] (
     [PageAndRoleId] int NOT NULL IDENTITY,
     [RoleId] nvarchar(450) NULL,
-    [PageName] nvarchar(max) NULL,
     CONSTRAINT [PK_tblPageAndRole] PRIMARY KEY ([PageAndRoleId]),
     CONSTRAINT [FK_tblPageAndRole_AspNetRoles_RoleId] FOREIGN KEY ([RoleId]) REFERENCES [AspNetRoles] ([Id])
 );

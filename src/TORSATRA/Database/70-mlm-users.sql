@@ -1,4 +1,4 @@
--- TORSATRA database schema, part 7: MLM (referral commission) runs and gifts, credit history, the prospects' import,
+-- TORSATRA database schema, part 7: MLM (referral commission) runs and gifts, the prospects' import,
 -- and the procedures of the MLM, MLMPlans, UserInfo, WalletRequestCredits and UnregisterCustomers pages.
 -- tblUserInfo (IntroducerUserId, Credit) and tblTransaction are defined in 30-tables-raw.sql.
 
@@ -29,22 +29,6 @@ CREATE TABLE [tblMLMGiftData] (
 GO
 
 CREATE INDEX [IX_tblMLMGiftData_UserId] ON [tblMLMGiftData] ([UserId]);
-GO
-
--- Every change of tblUserInfo.Credit: Amount > 0 received, < 0 sent.
-CREATE TABLE [tblCreditHistory] (
-    [CreditHistoryId] bigint NOT NULL IDENTITY,
-    [UserId] nvarchar(450) NOT NULL,
-    [Amount] bigint NOT NULL,
-    [OtherUserId] nvarchar(450) NULL,
-    [MLMRunnerId] bigint NULL,
-    [Title] nvarchar(200) NULL,
-    [DateAdded] datetime2 NOT NULL DEFAULT (getdate()),
-    CONSTRAINT [PK_tblCreditHistory] PRIMARY KEY ([CreditHistoryId])
-);
-GO
-
-CREATE INDEX [IX_tblCreditHistory_UserId] ON [tblCreditHistory] ([UserId]);
 GO
 
 -- One import of prospects and its rows with the outcome of each.
@@ -88,7 +72,7 @@ GO
 -- (NULL = any), made within the plan's dates (NULL = open), gives FLOOR(Amount * Commission) to the buyer's
 -- introducer at the plan's layer (1 = the buyer's own introducer, 2 = that one's introducer, ...); a plan with a
 -- ToUserId pays only that user. The gifts are recorded per plan, transaction and receiver, added to the
--- receivers' tblUserInfo.Credit and written to tblCreditHistory; the run is one tblMLMRunner row.
+-- receivers' tblUserInfo.Credit; the run is one tblMLMRunner row.
 CREATE PROCEDURE [dbo].[CalcMLM]
 AS
 BEGIN
@@ -158,10 +142,6 @@ BEGIN
             AND NOT EXISTS (SELECT 1 FROM [tblUserInfo] x WHERE x.[UserId] = g.[UserId]);
         UPDATE [tblUserInfo] SET [Credit] = [Credit] + (SELECT SUM(g.[Gift]) FROM [tblMLMGiftData] g WHERE g.[MLMRunnerId] = @run AND g.[UserId] = [tblUserInfo].[UserId])
         WHERE [UserId] IN (SELECT g.[UserId] FROM [tblMLMGiftData] g WHERE g.[MLMRunnerId] = @run);
-        INSERT INTO [tblCreditHistory] ([UserId], [Amount], [MLMRunnerId], [Title])
-        SELECT g.[UserId], SUM(g.[Gift]), @run, N'پورسانت MLM' FROM [tblMLMGiftData] g
-        WHERE g.[MLMRunnerId] = @run AND EXISTS (SELECT 1 FROM [tblUserInfo] x WHERE x.[UserId] = g.[UserId])
-        GROUP BY g.[UserId];
     END
     UPDATE [tblMLMRunner] SET [FinishDate] = GETDATE() WHERE [MLMRunnerId] = @run;
 END
@@ -386,8 +366,6 @@ BEGIN
     END
     UPDATE [tblUserInfo] SET [Credit] = [Credit] - @amount WHERE [UserId] = @userid;
     UPDATE [tblUserInfo] SET [Credit] = [Credit] + @amount WHERE [UserId] = @to;
-    INSERT INTO [tblCreditHistory] ([UserId], [Amount], [OtherUserId], [Title]) VALUES (@userid, 0 - @amount, @to, N'انتقال اعتبار');
-    INSERT INTO [tblCreditHistory] ([UserId], [Amount], [OtherUserId], [Title]) VALUES (@to, @amount, @userid, N'انتقال اعتبار');
     RETURN 1;
 END
 GO
