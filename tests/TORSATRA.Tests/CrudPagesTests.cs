@@ -108,6 +108,10 @@ namespace TORSATRA.Tests
                 "WebServiceMethodTypeId", "2", "InputTextSample", "{#other}", "NeedToBase64", "true"));
             Assert.Contains("renamed-" + id, await client.GetStringAsync($"/WebServiceMethods/Details/{id}"));
             Assert.Equal(4, _site.Db(db => db.WebServiceParams.Count(p => p.WebServiceMethodId == id)));
+
+            // Deleting the method takes its parameters with it.
+            await Save(client, $"/WebServiceMethods/Delete/{id}", F("WebServiceMethodId", id.ToString()));
+            Assert.False(_site.Db(db => db.WebServiceMethods.Any(m => m.WebServiceMethodId == id) || db.WebServiceParams.Any(p => p.WebServiceMethodId == id)));
         }
 
         [Theory]
@@ -175,6 +179,10 @@ namespace TORSATRA.Tests
                 "Name", name, "WorkFlowTypeId", "4", "CommandId", command.ToString(), "commands", "vc", "commands_ids", commandInput.ToString()));
             var stored = _site.Db(db => db.WorkFlowDetailsDefaultParameters.Where(d => d.WorkFlowDetailsId == id).Select(d => new { d.CommandParameterId, d.WebServiceParameterId, d.Value }).Single());
             Assert.Equal((commandInput, null, "vc"), (stored.CommandParameterId, stored.WebServiceParameterId, stored.Value));
+
+            // Deleting the step takes its defaults with it.
+            await Save(client, $"/WorkFlowDetails/Delete/{id}", F("WorkFlowDetailsId", id.ToString()));
+            Assert.False(_site.Db(db => db.WorkFlowDetailses.Any(s => s.WorkFlowDetailsId == id) || db.WorkFlowDetailsDefaultParameters.Any(d => d.WorkFlowDetailsId == id)));
         }
 
         [Fact]

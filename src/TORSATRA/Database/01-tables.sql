@@ -1,5 +1,6 @@
 -- TORSATRA database schema, part 1: the tables of ApplicationDbContext (ASP.NET Core Identity) and of
--- TORSATRADbContext, with their keys, foreign keys and indexes.
+-- TORSATRADbContext, with their keys, foreign keys and indexes. A method's parameters and a step's default
+-- values go with their owner on delete (ON DELETE CASCADE), as the pages delete only the owner row.
 
 CREATE TABLE [AspNetRoles] (
     [Id] nvarchar(450) NOT NULL,
@@ -678,7 +679,7 @@ CREATE TABLE [tblWebServiceParam] (
     [IsArray] bit NOT NULL,
     CONSTRAINT [PK_tblWebServiceParam] PRIMARY KEY ([WebServiceParamId]),
     CONSTRAINT [FK_tblWebServiceParam_tblParamType_ParamTypeId] FOREIGN KEY ([ParamTypeId]) REFERENCES [tblParamType] ([ParamTypeId]),
-    CONSTRAINT [FK_tblWebServiceParam_tblWebServiceMethod_WebServiceMethodId] FOREIGN KEY ([WebServiceMethodId]) REFERENCES [tblWebServiceMethod] ([WebServiceMethodId])
+    CONSTRAINT [FK_tblWebServiceParam_tblWebServiceMethod_WebServiceMethodId] FOREIGN KEY ([WebServiceMethodId]) REFERENCES [tblWebServiceMethod] ([WebServiceMethodId]) ON DELETE CASCADE
 );
 GO
 
@@ -743,7 +744,7 @@ CREATE TABLE [tblWorkFlowDetailsDefaultParameter] (
     CONSTRAINT [PK_tblWorkFlowDetailsDefaultParameter] PRIMARY KEY ([WorkFlowDetailsDefaultParameterId]),
     CONSTRAINT [FK_tblWorkFlowDetailsDefaultParameter_tblCommandParameter_CommandParameterId] FOREIGN KEY ([CommandParameterId]) REFERENCES [tblCommandParameter] ([CommandParameterId]),
     CONSTRAINT [FK_tblWorkFlowDetailsDefaultParameter_tblWebServiceParam_WebServiceParameterId] FOREIGN KEY ([WebServiceParameterId]) REFERENCES [tblWebServiceParam] ([WebServiceParamId]),
-    CONSTRAINT [FK_tblWorkFlowDetailsDefaultParameter_tblWorkFlowDetails_WorkFlowDetailsId] FOREIGN KEY ([WorkFlowDetailsId]) REFERENCES [tblWorkFlowDetails] ([WorkFlowDetailsId])
+    CONSTRAINT [FK_tblWorkFlowDetailsDefaultParameter_tblWorkFlowDetails_WorkFlowDetailsId] FOREIGN KEY ([WorkFlowDetailsId]) REFERENCES [tblWorkFlowDetails] ([WorkFlowDetailsId]) ON DELETE CASCADE
 );
 GO
 
