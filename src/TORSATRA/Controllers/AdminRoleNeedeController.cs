@@ -12,11 +12,8 @@ namespace TORSATRA.Controllers
     {
         public const string AdminRole = "Admin";
 
-        private readonly TORSATRADbContext _context;
-
         public AdminRoleNeedeController(TORSATRADbContext context)
         {
-            _context = context;
         }
 
         public override void OnActionExecuting(ActionExecutingContext context)

@@ -20,9 +20,7 @@ CREATE TABLE [tblMLMGiftData] (
     [MLMPlanId] int NOT NULL,
     [TransactionId] bigint NOT NULL,
     [UserId] nvarchar(450) NULL,
-    [Amount] bigint NOT NULL,
     [Gift] bigint NOT NULL,
-    [DateAdded] datetime2 NOT NULL DEFAULT (getdate()),
     CONSTRAINT [PK_tblMLMGiftData] PRIMARY KEY ([MLMGiftDataId]),
     CONSTRAINT [FK_tblMLMGiftData_tblMLMRunner] FOREIGN KEY ([MLMRunnerId]) REFERENCES [tblMLMRunner] ([MLMRunnerId]) ON DELETE CASCADE
 );
@@ -109,8 +107,8 @@ BEGIN
             FROM [tblMLMPlan] WHERE [MLMPlanId] = @plan;
             IF @layer >= 1 AND @commission > 0
             BEGIN
-                INSERT INTO [tblMLMGiftData] ([MLMRunnerId], [MLMPlanId], [TransactionId], [UserId], [Amount], [Gift])
-                SELECT @run, @plan, t.[TransactionId], u.[IntroducerUserId], t.[Amount], CAST(FLOOR(t.[Amount] * @commission) AS bigint)
+                INSERT INTO [tblMLMGiftData] ([MLMRunnerId], [MLMPlanId], [TransactionId], [UserId], [Gift])
+                SELECT @run, @plan, t.[TransactionId], u.[IntroducerUserId], CAST(FLOOR(t.[Amount] * @commission) AS bigint)
                 FROM [tblTransaction] t INNER JOIN [tblUserInfo] u ON u.[UserId] = t.[UserId]
                 WHERE t.[TransactionId] BETWEEN @from AND @to AND t.[PaymentStatus] = 1 AND t.[ProductStatus] = 1
                     AND u.[IntroducerUserId] IS NOT NULL
@@ -284,7 +282,7 @@ AS
 BEGIN
     SET NOCOUNT ON;
     SELECT u.[UserInfoId], u.[UserId], a.[UserName], a.[Email], u.[Mobile], u.[Name], u.[LastName], u.[YearOfBirth],
-        u.[Score], u.[IsActive], u.[IsActiveCredit], u.[CanBuyB2B], u.[FirebaseToken], u.[Credit]
+        u.[Score], u.[IsActive], u.[IsActiveCredit], u.[CanBuyB2B], u.[FirebaseToken]
     FROM [tblUserInfo] u INNER JOIN [AspNetUsers] a ON a.[Id] = u.[UserId]
     ORDER BY u.[UserInfoId] DESC;
 END
