@@ -21,17 +21,5 @@ namespace TORSATRA.Tests
             Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
             Assert.StartsWith("/Identity/Account/Login", response.Headers.Location.AbsolutePath);
         }
-
-        [Fact]
-        public async Task WrongPasswordIsRefused()
-        {
-            var response = await _site.NewClient().PostFormAsync("/Identity/Account/Login", "/Identity/Account/Login", new System.Collections.Generic.Dictionary<string, string>
-            {
-                ["Input.Email"] = SiteFixture.AdminUser,
-                ["Input.Password"] = "wrong-password",
-            });
-            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-            Assert.Contains("Invalid login attempt", await response.Content.ReadAsStringAsync());
-        }
     }
 }

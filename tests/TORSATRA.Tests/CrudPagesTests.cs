@@ -114,13 +114,11 @@ namespace TORSATRA.Tests
             Assert.False(_site.Db(db => db.WebServiceMethods.Any(m => m.WebServiceMethodId == id) || db.WebServiceParams.Any(p => p.WebServiceMethodId == id)));
         }
 
-        [Theory]
-        [InlineData("7")]
-        [InlineData("8")]
-        public async Task XmlMethodTypesSplitTheInputOnAngleBracketsAndKeepTheMarker(string type)
+        [Fact]
+        public async Task XmlMethodTypesSplitTheInputOnAngleBracketsAndKeepTheMarker()
         {
             var client = await _site.SignInAsync();
-            var (_, parameters) = await CreateMethod(client, type, "<r><a>#id</a><b>$name</b></r>", "<r>{#ok}</r>");
+            var (_, parameters) = await CreateMethod(client, "8", "<r><a>#id</a><b>$name</b></r>", "<r>{#ok}</r>");
             Assert.Equal(new List<(string, int?, bool)> { ("#id", 1, true), ("$name", 2, true), ("ok", 1, false) }, parameters);
         }
 

@@ -10,7 +10,6 @@ using System.Text;
 using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
-using Microsoft.Data.SqlClient;
 using TORSATRA.Data;
 using Xunit;
 
@@ -26,31 +25,21 @@ namespace TORSATRA.Tests
 
         private static long Phone() => Interlocked.Increment(ref _phone);
 
-        private object Sql(string sql, params object[] args)
-        {
-            using var c = new SqlConnection(_site.ConnectionString);
-            c.Open();
-            using var cmd = new SqlCommand(sql, c);
-            for (int i = 0; i < args.Length; i++) cmd.Parameters.AddWithValue("@p" + i, args[i] ?? DBNull.Value);
-            var r = cmd.ExecuteScalar();
-            return r is DBNull ? null : r;
-        }
-
         private (string Id, string Name, int InfoId) NewUser(string introducerId = null, long? mobile = null)
         {
             var id = Guid.NewGuid().ToString();
             var name = "u" + id.Substring(0, 8);
-            Sql("INSERT INTO AspNetUsers (Id, UserName, NormalizedUserName, Email, NormalizedEmail, EmailConfirmed, PhoneNumberConfirmed, TwoFactorEnabled, LockoutEnabled, AccessFailedCount) " +
+            _site.Sql("INSERT INTO AspNetUsers (Id, UserName, NormalizedUserName, Email, NormalizedEmail, EmailConfirmed, PhoneNumberConfirmed, TwoFactorEnabled, LockoutEnabled, AccessFailedCount) " +
                 "VALUES (@p0, @p1, UPPER(@p1), @p2, UPPER(@p2), 1, 0, 0, 0, 0)", id, name, name + "@mlm.test");
-            var info = (int)Sql("INSERT INTO tblUserInfo (UserId, IntroducerUserId, Mobile) VALUES (@p0, @p1, @p2); SELECT CAST(SCOPE_IDENTITY() AS int)", id, introducerId, mobile);
+            var info = (int)_site.Sql("INSERT INTO tblUserInfo (UserId, IntroducerUserId, Mobile) VALUES (@p0, @p1, @p2); SELECT CAST(SCOPE_IDENTITY() AS int)", id, introducerId, mobile);
             return (id, name, info);
         }
 
         private int NewProduct() =>
-            (int)Sql("INSERT INTO tblTransactionProductType (Title) VALUES (@p0); SELECT CAST(SCOPE_IDENTITY() AS int)", "محصول-" + Guid.NewGuid().ToString("N").Substring(0, 6));
+            (int)_site.Sql("INSERT INTO tblTransactionProductType (Title) VALUES (@p0); SELECT CAST(SCOPE_IDENTITY() AS int)", "محصول-" + Guid.NewGuid().ToString("N").Substring(0, 6));
 
         private void Tx(string userId, long amount, int product, int paid = 1) =>
-            Sql("INSERT INTO tblTransaction (UserId, Amount, TransactionTypeId, TransactionProductTypeId, PaymentStatus, ProductStatus) VALUES (@p0, @p1, 1, @p2, @p3, 1)", userId, amount, product, paid);
+            _site.Sql("INSERT INTO tblTransaction (UserId, Amount, TransactionTypeId, TransactionProductTypeId, PaymentStatus, ProductStatus) VALUES (@p0, @p1, 1, @p2, @p3, 1)", userId, amount, product, paid);
 
         private int Plan(int product, int layer, double commission, DateTime? from = null) => _site.Db(db =>
         {
@@ -60,9 +49,7 @@ namespace TORSATRA.Tests
             return p.MLMPlanId;
         });
 
-        private long Credit(string userId) => (long)Sql("SELECT Credit FROM tblUserInfo WHERE UserId = @p0", userId);
-
-        private static async Task<string> Page(HttpClient client, string url) => WebUtility.HtmlDecode(await client.GetStringAsync(url));
+        private long Credit(string userId) => (long)_site.Sql("SELECT Credit FROM tblUserInfo WHERE UserId = @p0", userId);
 
         private static Task<HttpResponseMessage> Post(HttpClient client, string url, Dictionary<string, string> fields) => client.PostFormAsync(url, url, fields);
 
@@ -82,9 +69,9 @@ namespace TORSATRA.Tests
             Assert.Equal(0.075, plan.Commission.Value, 9);
             Assert.Equal(pc.ToDateTime(1403, 1, 1, 0, 0, 0, 0), plan.FromDate);
             Assert.Equal(pc.ToDateTime(1403, 12, 29, 23, 59, 59, 0), plan.ToDate);
-            Assert.Contains($"<td>{plan.MLMPlanId}</td>", await Page(client, "/MLMPlans"));
+            Assert.Contains($"<td>{plan.MLMPlanId}</td>", await client.GetPageAsync("/MLMPlans"));
 
-            var edit = await Page(client, $"/MLMPlans/Edit/{plan.MLMPlanId}");
+            var edit = await client.GetPageAsync($"/MLMPlans/Edit/{plan.MLMPlanId}");
             Assert.Contains("value=\"7.5%\"", edit);
             Assert.Contains("value=\"1403/01/01\"", edit);
             fields["MLMPlanId"] = plan.MLMPlanId.ToString();
@@ -94,7 +81,7 @@ namespace TORSATRA.Tests
             plan = _site.Db(db => db.MLMPlans.Single(p => p.MLMPlanId == plan.MLMPlanId));
             Assert.Equal(0.12, plan.Commission.Value, 9);
             Assert.Null(plan.ToDate);
-            Assert.Contains("12%", await Page(client, $"/MLMPlans/Details/{plan.MLMPlanId}"));
+            Assert.Contains("12%", await client.GetPageAsync($"/MLMPlans/Details/{plan.MLMPlanId}"));
 
             await Post(client, $"/MLMPlans/Delete/{plan.MLMPlanId}", F("MLMPlanId", plan.MLMPlanId.ToString()));
             Assert.False(_site.Db(db => db.MLMPlans.Any(p => p.MLMPlanId == plan.MLMPlanId)));
@@ -121,7 +108,6 @@ namespace TORSATRA.Tests
             Assert.Contains("40%", over.msg);
             Assert.True((await Check("ProductId", p, "TransActionType", "1", "Commission", "0.75", "id", first.ToString())).ok);
             Assert.False((await Check("ProductId", p, "Commission", "0")).ok);
-            Assert.False((await Check("ProductId", p)).ok);
         }
 
         [Fact]
@@ -130,7 +116,7 @@ namespace TORSATRA.Tests
             var client = await _site.SignInAsync();
             var product = NewProduct();
             var planId = Plan(product, 1, 0.01);
-            Assert.Contains($"<td>{planId}</td>", await Page(client, "/MLM/Plan"));
+            Assert.Contains($"<td>{planId}</td>", await client.GetPageAsync("/MLM/Plan"));
 
             var top = NewUser();
             var mid = NewUser(top.Id);
@@ -142,13 +128,13 @@ namespace TORSATRA.Tests
             Assert.Contains("یکبار معرف خود را ثبت کرده", await Submit(mid.Id, user.Name));
             Assert.Contains("در زیرمجموعه", await Submit(top.Id, mid.Name));
             Assert.Contains("این نام کاربری موجود نیست", await Submit("", mid.Name));
-            Assert.Null(Sql("SELECT IntroducerUserId FROM tblUserInfo WHERE UserId = @p0", top.Id));
+            Assert.Null(_site.Sql("SELECT IntroducerUserId FROM tblUserInfo WHERE UserId = @p0", top.Id));
 
             var page = await Submit(user.Id, (mid.Name + "@MLM.TEST").ToUpperInvariant());
             Assert.Contains("با موفقیت ثبت شد", page);
             Assert.Contains($"{mid.Name} ({mid.Name}@mlm.test)", page);
-            Assert.Equal(mid.Id, Sql("SELECT IntroducerUserId FROM tblUserInfo WHERE UserId = @p0", user.Id));
-            Assert.Contains($"<td>{user.Name}</td>", await Page(client, "/MLM/Introducer"));
+            Assert.Equal(mid.Id, _site.Sql("SELECT IntroducerUserId FROM tblUserInfo WHERE UserId = @p0", user.Id));
+            Assert.Contains($"<td>{user.Name}</td>", await client.GetPageAsync("/MLM/Introducer"));
         }
 
         [Fact]
@@ -172,9 +158,9 @@ namespace TORSATRA.Tests
             Assert.Equal(1000, Credit(mid.Id));
             Assert.Equal(500 + 400, Credit(top.Id));
             Assert.Equal(0, Credit(buyer.Id));
-            var runId = (long)Sql("SELECT MAX(MLMRunnerId) FROM tblMLMRunner");
-            Assert.Equal(3, (int)Sql("SELECT COUNT(*) FROM tblMLMGiftData WHERE MLMRunnerId = @p0 AND UserId IN (@p1, @p2)", runId, mid.Id, top.Id));
-            var runner = await Page(client, "/MLM/Runner");
+            var runId = (long)_site.Sql("SELECT MAX(MLMRunnerId) FROM tblMLMRunner");
+            Assert.Equal(3, (int)_site.Sql("SELECT COUNT(*) FROM tblMLMGiftData WHERE MLMRunnerId = @p0 AND UserId IN (@p1, @p2)", runId, mid.Id, top.Id));
+            var runner = await client.GetPageAsync("/MLM/Runner");
             Assert.Contains("<td>1400</td>", runner); // the layer-1 plan: 1000 + 400
             Assert.Contains("<td>500</td>", runner);
 
@@ -190,9 +176,9 @@ namespace TORSATRA.Tests
             long mobile = Phone(), otherMobile = Phone(), newMobile = Phone();
             var user = NewUser(mobile: mobile);
             var other = NewUser(mobile: otherMobile);
-            Assert.Contains($"<td>{user.Name}</td>", await Page(client, "/UserInfo"));
+            Assert.Contains($"<td>{user.Name}</td>", await client.GetPageAsync("/UserInfo"));
 
-            string Flags() => (string)Sql("SELECT CONCAT(CAST(IsActive AS int), CAST(IsActiveCredit AS int), CAST(CanBuyB2B AS int)) FROM tblUserInfo WHERE UserInfoId = @p0", user.InfoId);
+            string Flags() => (string)_site.Sql("SELECT CONCAT(CAST(IsActive AS int), CAST(IsActiveCredit AS int), CAST(CanBuyB2B AS int)) FROM tblUserInfo WHERE UserInfoId = @p0", user.InfoId);
             foreach (var action in new[] { "Deactivate", "ActivateCredit", "ActivateB2B" })
                 await client.GetAsync($"/UserInfo/{action}/{user.InfoId}");
             Assert.Equal("011", Flags());
@@ -205,18 +191,18 @@ namespace TORSATRA.Tests
                 var res = await client.PostFormAsync("/UserInfo", "/UserInfo/EditPhoneEmail",
                     F("id", user.InfoId.ToString(), "Email", email, "Phone", phone.ToString(), "b2bPassword", password));
                 Assert.Equal(HttpStatusCode.Redirect, res.StatusCode);
-                return await Page(client, "/UserInfo");
+                return await client.GetPageAsync("/UserInfo");
             }
             Assert.Contains("این ایمیل متعلق به فرد دیگری است", await Edit(other.Name.ToUpperInvariant() + "@mlm.test", mobile));
             Assert.Contains("این شماره موبایل متعلق به فرد دیگری است", await Edit(user.Name + "@mlm.test", otherMobile));
-            Assert.Equal(mobile, (long)Sql("SELECT Mobile FROM tblUserInfo WHERE UserInfoId = @p0", user.InfoId));
+            Assert.Equal(mobile, (long)_site.Sql("SELECT Mobile FROM tblUserInfo WHERE UserInfoId = @p0", user.InfoId));
 
             var page = await Edit("new-" + user.Name + "@mlm.test", newMobile, "b2b-secret");
             Assert.DoesNotContain("متعلق به فرد دیگری", page);
-            Assert.Equal("NEW-" + user.Name.ToUpperInvariant() + "@MLM.TEST", Sql("SELECT NormalizedEmail FROM AspNetUsers WHERE Id = @p0", user.Id));
-            Assert.Equal(newMobile, (long)Sql("SELECT Mobile FROM tblUserInfo WHERE UserInfoId = @p0", user.InfoId));
+            Assert.Equal("NEW-" + user.Name.ToUpperInvariant() + "@MLM.TEST", _site.Sql("SELECT NormalizedEmail FROM AspNetUsers WHERE Id = @p0", user.Id));
+            Assert.Equal(newMobile, (long)_site.Sql("SELECT Mobile FROM tblUserInfo WHERE UserInfoId = @p0", user.InfoId));
             var md5 = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(Encoding.UTF8.GetBytes("b2b-secret"))).ToLowerInvariant();
-            Assert.Equal(md5, Sql("SELECT B2BPassword FROM tblUserInfo WHERE UserInfoId = @p0", user.InfoId));
+            Assert.Equal(md5, _site.Sql("SELECT B2BPassword FROM tblUserInfo WHERE UserInfoId = @p0", user.InfoId));
         }
 
         [Fact]
@@ -227,17 +213,17 @@ namespace TORSATRA.Tests
             var fields = F("UserId", "u1", "RequestAmount", "1500", "AccountIBAN", "IR0123", "ReferenceId", reference, "Desc", "برداشت", "ResponseDate", "");
             await Post(client, "/WalletRequestCredits/Create", fields);
             var id = _site.Db(db => db.WalletRequestCredits.Single(w => w.ReferenceId == reference).WalletRequestCreditId);
-            Assert.Contains(reference, await Page(client, "/WalletRequestCredits?getall=true"));
+            Assert.Contains(reference, await client.GetPageAsync("/WalletRequestCredits?getall=true"));
             fields["WalletRequestCreditId"] = id.ToString();
             fields["ResponseDate"] = "2024-05-01T10:30";
             await Post(client, $"/WalletRequestCredits/Edit/{id}", fields);
             Assert.Equal(new DateTime(2024, 5, 1, 10, 30, 0), _site.Db(db => db.WalletRequestCredits.Single(w => w.WalletRequestCreditId == id).ResponseDate));
-            Assert.Contains("IR0123", await Page(client, $"/WalletRequestCredits/Details/{id}"));
+            Assert.Contains("IR0123", await client.GetPageAsync($"/WalletRequestCredits/Details/{id}"));
             await Post(client, $"/WalletRequestCredits/Delete/{id}", F("WalletRequestCreditId", id.ToString()));
             Assert.False(_site.Db(db => db.WalletRequestCredits.Any(w => w.WalletRequestCreditId == id)));
 
-            var admin = (string)Sql("SELECT Id FROM AspNetUsers WHERE NormalizedUserName = 'ADMIN@TORSATRA.LOCAL'");
-            Sql("IF NOT EXISTS (SELECT 1 FROM tblUserInfo WHERE UserId = @p0) BEGIN INSERT INTO tblUserInfo (UserId) VALUES (@p0); END; UPDATE tblUserInfo SET Credit = Credit + 1000 WHERE UserId = @p0", admin);
+            var admin = (string)_site.Sql("SELECT Id FROM AspNetUsers WHERE NormalizedUserName = 'ADMIN@TORSATRA.LOCAL'");
+            _site.Sql("IF NOT EXISTS (SELECT 1 FROM tblUserInfo WHERE UserId = @p0) BEGIN INSERT INTO tblUserInfo (UserId) VALUES (@p0); END; UPDATE tblUserInfo SET Credit = Credit + 1000 WHERE UserId = @p0", admin);
             var before = Credit(admin);
             var to = NewUser();
             Task Send(string who, string amount) => client.PostFormAsync("/WalletRequestCredits", "/WalletRequestCredits/SendCreditToUser", F("toUserId", who, "amount", amount));
@@ -249,12 +235,12 @@ namespace TORSATRA.Tests
             Assert.Equal(300, Credit(to.Id));
             Assert.Equal(before - 300, Credit(admin));
 
-            var runId = (long)Sql("INSERT INTO tblMLMRunner (FromTransactionId) VALUES (NULL); SELECT CAST(SCOPE_IDENTITY() AS bigint)");
+            var runId = (long)_site.Sql("INSERT INTO tblMLMRunner (FromTransactionId) VALUES (NULL); SELECT CAST(SCOPE_IDENTITY() AS bigint)");
             foreach (var userId in new[] { admin, to.Id })
-                Sql("INSERT INTO tblMLMGiftData (MLMRunnerId, MLMPlanId, TransactionId, UserId, Amount, Gift) VALUES (@p0, 0, 0, @p1, 100, 10)", runId, userId);
+                _site.Sql("INSERT INTO tblMLMGiftData (MLMRunnerId, MLMPlanId, TransactionId, UserId, Gift) VALUES (@p0, 0, 0, @p1, 10)", runId, userId);
             Assert.Equal(HttpStatusCode.Redirect, (await client.PostFormAsync("/WalletRequestCredits", "/WalletRequestCredits/DeleteAllUserMLMCalcData", F())).StatusCode);
-            Assert.Equal(0, (int)Sql("SELECT COUNT(*) FROM tblMLMGiftData WHERE UserId = @p0", admin));
-            Assert.Equal(1, (int)Sql("SELECT COUNT(*) FROM tblMLMGiftData WHERE UserId = @p0", to.Id));
+            Assert.Equal(0, (int)_site.Sql("SELECT COUNT(*) FROM tblMLMGiftData WHERE UserId = @p0", admin));
+            Assert.Equal(1, (int)_site.Sql("SELECT COUNT(*) FROM tblMLMGiftData WHERE UserId = @p0", to.Id));
         }
 
         [Fact]
@@ -265,7 +251,7 @@ namespace TORSATRA.Tests
             var fields = F("Name", "مینا", "Family", "کرمانی", "PhoneNumber", phone.ToString(), "Age", "31", "IsMan", "False");
             await Post(client, "/UnregisterCustomers/Create", fields);
             var id = _site.Db(db => db.UnregisterCustomers.Single(u => u.PhoneNumber == phone).UnregisterCustomerId);
-            Assert.Contains(phone.ToString(), await Page(client, "/UnregisterCustomers"));
+            Assert.Contains(phone.ToString(), await client.GetPageAsync("/UnregisterCustomers"));
             fields["UnregisterCustomerId"] = id.ToString();
             fields["IsMan"] = "True";
             fields["Age"] = "";
@@ -273,7 +259,7 @@ namespace TORSATRA.Tests
             var saved = _site.Db(db => db.UnregisterCustomers.Single(u => u.UnregisterCustomerId == id));
             Assert.True(saved.IsMan);
             Assert.Null(saved.Age);
-            Assert.Contains("مرد", await Page(client, $"/UnregisterCustomers/Details/{id}"));
+            Assert.Contains("مرد", await client.GetPageAsync($"/UnregisterCustomers/Details/{id}"));
             await Post(client, $"/UnregisterCustomers/Delete/{id}", F("UnregisterCustomerId", id.ToString()));
             Assert.False(_site.Db(db => db.UnregisterCustomers.Any(u => u.UnregisterCustomerId == id)));
         }

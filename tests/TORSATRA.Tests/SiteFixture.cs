@@ -8,6 +8,7 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Data.SqlClient;
 using Microsoft.Extensions.DependencyInjection;
 using SqlServerStandIn;
 using TORSATRA.Data;
@@ -64,6 +65,20 @@ namespace TORSATRA.Tests
             return work(scope.ServiceProvider.GetRequiredService<TORSATRADbContext>());
         }
 
+        /// <summary>Runs SQL with parameters @p0, @p1, ... and returns the first value (NULL as null).</summary>
+        public object Sql(string sql, params object[] args)
+        {
+            using var connection = new SqlConnection(ConnectionString);
+            connection.Open();
+            using var command = new SqlCommand(sql, connection);
+            for (var i = 0; i < args.Length; i++)
+            {
+                command.Parameters.AddWithValue("@p" + i, args[i] ?? DBNull.Value);
+            }
+            var result = command.ExecuteScalar();
+            return result is DBNull ? null : result;
+        }
+
         public void Dispose()
         {
             Factory.Dispose();
@@ -80,6 +95,9 @@ namespace TORSATRA.Tests
     public static class HttpClientForms
     {
         private static readonly Regex Token = new Regex("name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"");
+
+        /// <summary>A page's HTML with its entities decoded.</summary>
+        public static async Task<string> GetPageAsync(this HttpClient client, string url) => WebUtility.HtmlDecode(await client.GetStringAsync(url));
 
         /// <summary>Opens the page that holds the form, then posts the fields with its antiforgery token.</summary>
         public static async Task<HttpResponseMessage> PostFormAsync(this HttpClient client, string formPage, string action, IEnumerable<KeyValuePair<string, string>> fields)

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using Microsoft.Data.SqlClient;
 using Xunit;
 
 namespace TORSATRA.Tests
@@ -21,27 +20,13 @@ namespace TORSATRA.Tests
             _site = site;
         }
 
-        private object Sql(string sql, params object[] args)
-        {
-            using var connection = new SqlConnection(_site.ConnectionString);
-            connection.Open();
-            using var command = new SqlCommand(sql, connection);
-            for (var i = 0; i < args.Length; i++)
-            {
-                command.Parameters.AddWithValue("@p" + i, args[i] ?? DBNull.Value);
-            }
-            return command.ExecuteScalar();
-        }
-
         private long Insert(string table, string columns, params object[] args) =>
-            Convert.ToInt64(Sql($"INSERT INTO {table} ({columns}) VALUES ({string.Join(",", args.Select((_, i) => "@p" + i))}); SELECT CAST(SCOPE_IDENTITY() AS bigint);", args));
+            Convert.ToInt64(_site.Sql($"INSERT INTO {table} ({columns}) VALUES ({string.Join(",", args.Select((_, i) => "@p" + i))}); SELECT CAST(SCOPE_IDENTITY() AS bigint);", args));
 
         private long AddTransaction(string trace, int type, long amount, int paid, int delivered, DateTime date,
             string userId = null, long? product = null, long? sku = null, long? bank = null, long? run = null) =>
             Insert("tblTransaction", "TraceNumber,TransactionTypeId,Amount,PaymentStatus,ProductStatus,DateAdded,UserId,TransactionProductTypeId,SKUId,TransactionBankAndTerminalId,WorkFlowRunId,ToPhoneNumber",
                 trace, type, amount, paid, delivered, date, userId, product, sku, bank, run, _phone);
-
-        private async Task<string> Get(HttpClient client, string url) => System.Net.WebUtility.HtmlDecode(await client.GetStringAsync(url));
 
         private static List<string> Cells(string html) =>
             Regex.Matches(html, "<td>(.*?)</td>", RegexOptions.Singleline).Select(m => m.Groups[1].Value.Trim()).ToList();
@@ -55,11 +40,11 @@ namespace TORSATRA.Tests
             AddTransaction($"Tc-{_phone}", 1, 100, 0, 0, new DateTime(2024, 5, 5, 8, 0, 0));
             async Task<string> Found(string query)
             {
-                var page = await Get(client, $"/Transactions?mobile={_phone}&{query}");
+                var page = await client.GetPageAsync($"/Transactions?mobile={_phone}&{query}");
                 return string.Concat("abc".Where(k => page.Contains($"T{k}-{_phone}")));
             }
 
-            var all = await Get(client, $"/Transactions?mobile={_phone}&Count=10");
+            var all = await client.GetPageAsync($"/Transactions?mobile={_phone}&Count=10");
             var rowA = Cells(Regex.Match(all, $"<tr data-id[^>]*>((?:(?!</tr>).)*Ta-{_phone}.*?)</tr>", RegexOptions.Singleline).Value);
             Assert.True(new[] { "شارژ", "700", "پرداخت‌شده", "تحویل‌شده", "admin@torsatra.local" }.All(rowA.Contains), string.Join("|", rowA));
             var totals = Regex.Match(all, "id=\"summery\">(.*?)</table>", RegexOptions.Singleline).Groups[1].Value;
@@ -73,7 +58,7 @@ namespace TORSATRA.Tests
             Assert.Equal("b", await Found($"transactionid={b}"));
             Assert.Equal("b", await Found("FromDateJalali=1403/01/07&ToDateJalali=۱۴۰۳/۰۱/۲۲"));
 
-            var limited = await Get(client, $"/Transactions?mobile={_phone}&Count=1");
+            var limited = await client.GetPageAsync($"/Transactions?mobile={_phone}&Count=1");
             Assert.Equal("c", string.Concat("abc".Where(k => limited.Contains($"T{k}-{_phone}"))));
             Assert.Equal("3", Cells(Regex.Match(limited, "id=\"summery\">(.*?)</table>", RegexOptions.Singleline).Value)[0]);
         }
@@ -106,11 +91,11 @@ namespace TORSATRA.Tests
             Insert("tblLogger", columns, $"/shop/{_phone}/fail", "other-user", $"boom-{_phone}", new DateTime(2024, 4, 10, 12, 0, 0), new DateTime(2024, 4, 10, 12, 0, 0));
             async Task<string> Found(string query)
             {
-                var page = await Get(client, $"/Transactions/LoggerInfo?url={_phone}&{query}");
+                var page = await client.GetPageAsync($"/Transactions/LoggerInfo?url={_phone}&{query}");
                 return (page.Contains($"/{_phone}/ok") ? "o" : "") + (page.Contains($"/{_phone}/fail") ? "f" : "");
             }
 
-            Assert.Contains($"boom-{_phone}", await Get(client, $"/Transactions/LoggerInfo?url={_phone}"));
+            Assert.Contains($"boom-{_phone}", await client.GetPageAsync($"/Transactions/LoggerInfo?url={_phone}"));
             Assert.Equal("of", await Found(""));
             Assert.Equal("f", await Found("OnlyError=true"));
             Assert.Equal("o", await Found("UserName=admin@torsatra.local"));
@@ -130,7 +115,7 @@ namespace TORSATRA.Tests
             AddTransaction("p3", 2, 200, 1, 1, DateTime.Now, product: product, bank: bank);
             async Task<List<string>> Row(string url, string head)
             {
-                var page = await Get(client, url);
+                var page = await client.GetPageAsync(url);
                 Assert.Contains($"BT-{_phone}", page);
                 Assert.Contains($"CO-{_phone}", page);
                 return Cells(Regex.Match(page, $"<tr>\\s*<th>PT-{_phone}</th>\\s*{head}(.*?)</tr>", RegexOptions.Singleline).Value);
@@ -161,15 +146,15 @@ namespace TORSATRA.Tests
 
             foreach (var query in new[] { $"transactionid={withRun}", $"phone={_phone}", $"WorkFlowRunLogId={run}" })
             {
-                var page = await Get(client, $"/Transactions/WorkflowIndex?{query}");
+                var page = await client.GetPageAsync($"/Transactions/WorkflowIndex?{query}");
                 Assert.Contains($"Workflow Run {run}</strong>", page);
                 Assert.Contains("Database_object", page);
                 Assert.Contains($"in-{_phone}", page);
                 Assert.Contains($"out-{_phone}", page);
                 Assert.DoesNotContain($"Workflow Run {other}<", page);
             }
-            Assert.Contains("اجرایی یافت نشد", await Get(client, $"/Transactions/WorkflowIndex?transactionid={withoutRun}"));
-            Assert.Contains("اجرایی یافت نشد", await Get(client, $"/Transactions/WorkflowIndex?phone={_phone}&WorkFlowRunLogId={other}"));
+            Assert.Contains("اجرایی یافت نشد", await client.GetPageAsync($"/Transactions/WorkflowIndex?transactionid={withoutRun}"));
+            Assert.Contains("اجرایی یافت نشد", await client.GetPageAsync($"/Transactions/WorkflowIndex?phone={_phone}&WorkFlowRunLogId={other}"));
         }
     }
 }

@@ -29,7 +29,8 @@ namespace TORSATRA.Tests
             Assert.Equal(2, ids.Count);
 
             var list = await client.GetStringAsync("/VoucherStatus?getall=true");
-            Assert.True(list.IndexOf("باطل-آزمون") < list.IndexOf("فعال-آزمون"), "newest first");
+            var (newer, older) = (list.IndexOf("باطل-آزمون"), list.IndexOf("فعال-آزمون"));
+            Assert.True(newer >= 0 && newer < older, "newest first");
 
             var edited = await client.PostFormAsync($"/VoucherStatus/Edit/{ids[0]}", $"/VoucherStatus/Edit/{ids[0]}",
                 new Dictionary<string, string> { ["VoucherStatusId"] = ids[0].ToString(), ["Title"] = "ویرایش-آزمون" });
