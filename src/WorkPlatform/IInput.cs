@@ -18,11 +18,6 @@ namespace WorkPlatform
         string Key { get; set; }
 
         /// <summary>
-        /// 数据绑定属性
-        /// </summary>
-        string BindingProperty { get; }
-
-        /// <summary>
         /// 控件的值
         /// </summary>
         object Value { get; set; }

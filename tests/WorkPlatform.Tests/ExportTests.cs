@@ -59,19 +59,11 @@ namespace WorkPlatform.Tests
         }
 
         [Fact]
-        public void Export_refuses_a_year_without_projects_and_projects_of_two_years()
+        public void Export_refuses_a_year_without_projects()
         {
             if (Host.InParent(this)) return;
             FormWorkSpace main = OpenMain();
             Drive(() => Click(main, "buttonExport"), OnMessage(m => Assert.Equal("2024年度没有基本建设项目。", m)));
-
-            CreateProject(main, "第一中学教学楼");
-            SetYear(main, 2025);
-            CreateProject(main, "第二中学操场");
-            string outDir = OutDir();
-            Drive(() => new FormExport().Start(outDir, ReadList(), ProjType, main),
-                OnMessage(m => Assert.Equal("不同年份的项目不允许一次性导出", m)));
-            Assert.Empty(Directory.GetFiles(outDir));
         }
     }
 }

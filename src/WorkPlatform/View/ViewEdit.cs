@@ -339,8 +339,8 @@ namespace WorkPlatform.View
             data.UseFunds = new List<UseFunds>();
             foreach (DataRow row in tableFunds.Rows)
             {
-                // 跳过已删除的行和表格新行留下的空行
-                if (row.RowState == DataRowState.Deleted || Array.TrueForAll(row.ItemArray, v => v == DBNull.Value))
+                // 跳过表格新行留下的空行
+                if (Array.TrueForAll(row.ItemArray, v => v == DBNull.Value))
                 {
                     continue;
                 }
