@@ -27,8 +27,6 @@ namespace InstagramApiSharp.Classes.Models
 
 namespace InstagramApiSharp.Classes
 {
-    using InstagramApiSharp.Classes.Models;
-
     public enum InstaLoginResult
     {
         Failed,
@@ -117,10 +115,6 @@ namespace InstagramApiSharp.API
 
     internal class InstaApi : IInstaApi
     {
-        public InstaApi(UserSessionData user)
-        {
-        }
-
         public bool IsUserAuthenticated => false;
 
         public Task<IResult<InstaLoginResult>> LoginAsync(bool isNewLogin = true) =>
@@ -149,24 +143,18 @@ namespace InstagramApiSharp.API.Builder
 
     public class InstaApiBuilder : IInstaApiBuilder
     {
-        private UserSessionData _user;
-
         private InstaApiBuilder()
         {
         }
 
         public static IInstaApiBuilder CreateBuilder() => new InstaApiBuilder();
 
-        public IInstaApiBuilder SetUser(UserSessionData user)
-        {
-            _user = user;
-            return this;
-        }
+        public IInstaApiBuilder SetUser(UserSessionData user) => this;
 
         public IInstaApiBuilder UseLogger(IInstaLogger logger) => this;
 
         public IInstaApiBuilder SetRequestDelay(IRequestDelay delay) => this;
 
-        public IInstaApi Build() => new InstaApi(_user);
+        public IInstaApi Build() => new InstaApi();
     }
 }
