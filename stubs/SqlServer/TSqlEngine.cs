@@ -401,8 +401,11 @@ namespace SqlServerStandIn
                 if (t[k].Is("OR") && k + 1 < t.Count && t[k + 1].Is("ALTER")) { k += 2; replace = true; }
                 if (t[k].IsAny("PROCEDURE", "PROC"))
                 {
+                    // the procedure is parsed from its own text, as Catalog.Load does, so that its statements' token
+                    // positions count from the start of that text
                     var sub = Range(t, i, t.Count);
-                    var p = ParseProcedure(sub, src == null ? null : src.Substring(t[i].Pos));
+                    var text = src.Substring(t[i].Pos);
+                    var p = ParseProcedure(Lexer.Normalize(Lexer.Lex(text)), text);
                     i = t.Count;
                     return new CreateProcStmt { Proc = p, Replace = replace, Toks = sub };
                 }
