@@ -1,12 +1,11 @@
-// This program stands in for SQL Server (it cannot run here). This file turns T-SQL DDL (CREATE TABLE/INDEX/VIEW,
-// DROP, ALTER TABLE ADD) into SQLite and records the declared T-SQL column types, and registers the SQLite functions
-// that play SQL Server's built-in functions. The T-SQL subset is described at the top of TSqlEngine.cs.
+// This program stands in for SQL Server (it cannot run here). This file turns T-SQL DDL (CREATE TABLE/INDEX/VIEW)
+// into SQLite and records the declared T-SQL column types, and registers the SQLite functions that play SQL Server's
+// built-in functions. The T-SQL subset is described at the top of TSqlEngine.cs.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
-using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
 
 namespace SqlServerStandIn
@@ -33,57 +32,15 @@ namespace SqlServerStandIn
             return n;
         }
 
+        /// <summary>CREATE TABLE, INDEX, VIEW (and SCHEMA, ignored); CREATE PROCEDURE is parsed with the batch.</summary>
         void Ddl(List<Tok> t, Dictionary<string, Var> env)
         {
-            var w = t[0];
             int k = 1;
-            if (w.Is("TRUNCATE"))
-            {
-                k = 2; var name = ObjName(t, ref k);
-                RunSqlite("DELETE FROM " + Q(name), t);
-                try { Exec(Db, "DELETE FROM sqlite_sequence WHERE name = @n", ("@n", name)); } catch (SqliteException) { }
-                return;
-            }
-            if (w.IsAny("CREATE", "ALTER"))
-            {
-                bool replace = w.Is("ALTER");
-                if (t[k].Is("OR")) { k += 2; replace = true; }
-                if (t[k].Is("TABLE")) { k++; if (w.Is("ALTER")) AlterTable(t, k); else CreateTable(t, k); return; }
-                if (t[k].IsAny("UNIQUE", "CLUSTERED", "NONCLUSTERED", "INDEX")) { CreateIndex(t, k); return; }
-                if (t[k].Is("VIEW")) { k++; CreateView(t, k, replace); return; }
-                if (t[k].Is("SCHEMA")) return;
-                throw new SqlError(102, "CREATE/ALTER " + t[k].V + " is not in the stand-in's T-SQL subset.");
-            }
-            if (w.Is("DROP"))
-            {
-                var what = t[k].V.ToUpperInvariant(); k++;
-                bool ifExists = false;
-                if (k + 1 < t.Count && t[k].Is("IF") && t[k + 1].Is("EXISTS")) { ifExists = true; k += 2; }
-                while (k < t.Count && t[k].IsName)
-                {
-                    var name = ObjName(t, ref k);
-                    switch (what)
-                    {
-                        case "TABLE": case "VIEW":
-                            if (Cat.Table(name) == null && !ifExists) throw new SqlError(3701, "Cannot drop the " + what.ToLowerInvariant() + " '" + name + "', because it does not exist or you do not have permission.");
-                            RunSqlite("DROP " + what + " IF EXISTS " + Q(name), t);
-                            Cat.DropTable(Db, name);
-                            break;
-                        case "PROCEDURE": case "PROC":
-                            if (Cat.Proc(name) == null && !ifExists) throw new SqlError(3701, "Cannot drop the procedure '" + name + "', because it does not exist or you do not have permission.");
-                            Cat.DropProc(Db, name);
-                            break;
-                        case "INDEX":
-                            RunSqlite("DROP INDEX IF EXISTS " + Q(name), t);
-                            if (k < t.Count && t[k].Is("ON")) { k++; ObjName(t, ref k); }
-                            break;
-                        default: throw new SqlError(102, "DROP " + what + " is not in the stand-in's T-SQL subset.");
-                    }
-                    if (k < t.Count && t[k].K == TK.Comma) k++; else break;
-                }
-                return;
-            }
-            throw new SqlError(102, "Incorrect syntax near '" + w.V + "'.");
+            if (t[k].Is("TABLE")) { CreateTable(t, k + 1); return; }
+            if (t[k].IsAny("UNIQUE", "CLUSTERED", "NONCLUSTERED", "INDEX")) { CreateIndex(t, k); return; }
+            if (t[k].Is("VIEW")) { CreateView(t, k + 1); return; }
+            if (t[k].Is("SCHEMA")) return;
+            throw new SqlError(102, "CREATE " + t[k].V + " is not in the stand-in's T-SQL subset.");
         }
 
         void RunSqlite(string sql, List<Tok> t)
@@ -93,11 +50,11 @@ namespace SqlServerStandIn
         }
 
         /// <summary>One column definition: SQLite text and the recorded column.</summary>
-        (string sql, ColInfo col, bool pk) ColumnDef(List<Tok> t, int s, int e, bool identityPk, out bool identity)
+        (string sql, ColInfo col) ColumnDef(List<Tok> t, int s, int e, bool identityPk)
         {
             var col = new ColInfo { Name = t[s].V };
             int k = s + 1;
-            identity = false;
+            bool identity = false;
             if (k < e && t[k].Is("AS")) throw new SqlError(102, "Computed columns are not in the stand-in's T-SQL subset.");
             col.Type = SqlType.Parse(t, ref k);
             bool notNull = false, pk = false, unique = false;
@@ -135,7 +92,7 @@ namespace SqlServerStandIn
             }
             col.Identity = identity;
             var sb = new StringBuilder(Q(col.Name));
-            if (identity && identityPk) { sb.Append(" INTEGER PRIMARY KEY AUTOINCREMENT"); return (sb.ToString(), col, true); }
+            if (identity && identityPk) { sb.Append(" INTEGER PRIMARY KEY AUTOINCREMENT"); return (sb.ToString(), col); }
             sb.Append(' ').Append(col.Type.Affinity);
             if (collate != null) sb.Append(" COLLATE ").Append(collate);
             if (notNull) sb.Append(" NOT NULL");
@@ -143,7 +100,7 @@ namespace SqlServerStandIn
             if (pk) sb.Append(" PRIMARY KEY");
             if (unique) sb.Append(" UNIQUE");
             if (refs != null) sb.Append(" REFERENCES ").Append(refs);
-            return (sb.ToString(), col, pk);
+            return (sb.ToString(), col);
         }
 
         static string DefaultSql(List<Tok> toks)
@@ -235,7 +192,7 @@ namespace SqlServerStandIn
                 else if (t[a].IsAny("CHECK", "INDEX")) continue;
                 else
                 {
-                    var (sql, col, _) = ColumnDef(t, a, e, identityPk, out _);
+                    var (sql, col) = ColumnDef(t, a, e, identityPk);
                     defs.Add(sql);
                     ti.Cols.Add(col);
                 }
@@ -244,45 +201,6 @@ namespace SqlServerStandIn
             var ordered = defs.Where(d => d.StartsWith("\"")).Concat(defs.Where(d => !d.StartsWith("\""))).ToList();
             RunSqlite("CREATE TABLE " + Q(name) + " (\n  " + string.Join(",\n  ", ordered) + "\n)", t);
             Cat.SetTable(Db, ti);
-        }
-
-        void AlterTable(List<Tok> t, int k)
-        {
-            string name = ObjName(t, ref k);
-            var ti = Cat.Table(name) ?? throw new SqlError(4902, "Cannot find the object \"" + name + "\" because it does not exist or you do not have permissions.");
-            if (k < t.Count && t[k].Is("WITH")) k += 2; // WITH CHECK / NOCHECK
-            if (k < t.Count && t[k].IsAny("CHECK", "NOCHECK")) return; // (re)enabling constraints: nothing to do
-            if (k < t.Count && t[k].Is("ADD"))
-            {
-                k++;
-                if (t[k].IsAny("CONSTRAINT", "PRIMARY", "FOREIGN", "UNIQUE", "CHECK", "DEFAULT"))
-                {
-                    lock (LogGate) Console.Error.WriteLine("[SqlServerStandIn] ignored (SQLite cannot add constraints to a table; put them in CREATE TABLE): ALTER TABLE " + name + " ADD ...");
-                    return;
-                }
-                int end = t.Count; if (t[^1].K == TK.Semi) end--;
-                foreach (var (s, e) in Lexer.SplitCommas(t, k, end))
-                {
-                    int a = s; if (t[a].Is("COLUMN")) a++;
-                    var (sql, col, _) = ColumnDef(t, a, e, false, out bool ident);
-                    if (ident) throw new SqlError(102, "Adding an IDENTITY column is not supported by the stand-in.");
-                    RunSqlite("ALTER TABLE " + Q(name) + " ADD COLUMN " + sql, t);
-                    ti.Cols.Add(col);
-                }
-                Cat.SetTable(Db, ti);
-                return;
-            }
-            if (k < t.Count && t[k].Is("DROP") && k + 1 < t.Count && t[k + 1].Is("COLUMN"))
-            {
-                k += 2;
-                var col = t[k].V;
-                RunSqlite("ALTER TABLE " + Q(name) + " DROP COLUMN " + Q(col), t);
-                ti.Cols.RemoveAll(c => string.Equals(c.Name, col, StringComparison.OrdinalIgnoreCase));
-                Cat.SetTable(Db, ti);
-                return;
-            }
-            if (k < t.Count && t[k].Is("DROP")) return; // DROP CONSTRAINT: nothing to do
-            throw new SqlError(102, "This ALTER TABLE form is not in the stand-in's T-SQL subset.");
         }
 
         void CreateIndex(List<Tok> t, int k)
@@ -313,22 +231,18 @@ namespace SqlServerStandIn
             RunSqlite(sb.ToString(), t);
         }
 
-        void CreateView(List<Tok> t, int k, bool replace)
+        void CreateView(List<Tok> t, int k)
         {
             string name = ObjName(t, ref k);
-            string colList = null;
-            if (t[k].K == TK.LP) { int m = Lexer.Match(t, k); colList = QList(t, k + 1, m); k = m + 1; }
             if (t[k].Is("WITH")) { k++; while (!t[k].Is("AS")) k++; }
             if (!t[k].Is("AS")) throw new SqlError(102, "Incorrect syntax near '" + t[k].V + "'.");
             k++;
             int end = t.Count;
             while (end > k && t[end - 1].K == TK.Semi) end--;
-            if (end - 3 > k && t[end - 3].Is("WITH") && t[end - 2].Is("CHECK") && t[end - 1].Is("OPTION")) end -= 3;
             var body = t.GetRange(k, end - k);
-            if (!replace && Cat.Table(name) != null) throw new SqlError(2714, "There is already an object named '" + name + "' in the database.");
+            if (Cat.Table(name) != null) throw new SqlError(2714, "There is already an object named '" + name + "' in the database.");
             var sql = Translator.Translate(body, null);
-            if (replace) RunSqlite("DROP VIEW IF EXISTS " + Q(name), t);
-            RunSqlite("CREATE VIEW " + Q(name) + (colList != null ? " (" + colList + ")" : "") + " AS " + sql, t);
+            RunSqlite("CREATE VIEW " + Q(name) + " AS " + sql, t);
             var names = new List<string>();
             using (var cmd = Db.CreateCommand())
             {
@@ -342,9 +256,7 @@ namespace SqlServerStandIn
             var ti = new TableInfo { Name = name, IsView = true };
             for (int i = 0; i < names.Count; i++)
             {
-                SqlType ty = null;
-                if (inferred != null && inferred.Count == names.Count) ty = inferred[i].type;
-                else if (inferred != null) ty = inferred.FirstOrDefault(c => string.Equals(c.name, names[i], StringComparison.OrdinalIgnoreCase)).type;
+                var ty = InferredType(inferred, names, i);
                 if (ty == null)
                 {
                     ty = SqlType.NVarCharMax;
@@ -369,16 +281,12 @@ namespace SqlServerStandIn
         static long L(object v) => v is long l ? l : v is double d ? (long)d : long.Parse(S(v).Trim(), Inv);
         static double D(object v) => v is long l ? l : v is double d ? d : double.Parse(S(v).Trim(), Inv);
 
-        public static void Register(SqliteConnection db, Catalog cat)
+        public static void Register(SqliteConnection db)
         {
             F(db, "getdate_", a => DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff", Inv) + "0000", false);
             F(db, "getutcdate_", a => DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss.fff", Inv) + "0000", false);
-            F(db, "sysdto_", a => DateTimeOffset.Now.ToString("yyyy-MM-dd HH:mm:ss.fffffff zzz", Inv), false);
             F(db, "newid_", a => Guid.NewGuid().ToString("D").ToUpperInvariant(), false);
-            F(db, "rand_", a => Random.Shared.NextDouble(), false);
-            F(db, "pi_", a => Math.PI);
             F(db, "len_", a => a[0] == null ? null : (object)(long)S(a[0]).TrimEnd(' ').Length);
-            F(db, "datalength_", a => a[0] == null ? null : a[0] is byte[] b ? b.Length : a[0] is string s ? s.Length * 2L : 8L);
             F(db, "charindex_", a =>
             {
                 if (a[0] == null || a[1] == null) return null;
@@ -387,79 +295,24 @@ namespace SqlServerStandIn
                 if (start > s.Length) return 0L;
                 return (long)(s.IndexOf(S(a[0]), start - 1, StringComparison.OrdinalIgnoreCase) + 1);
             });
-            F(db, "patindex_", a =>
-            {
-                if (a[0] == null || a[1] == null) return null;
-                var pat = S(a[0]);
-                bool anywhere = pat.StartsWith("%");
-                var rx = new StringBuilder(anywhere ? "" : "^");
-                pat = pat.Trim('%');
-                for (int i = 0; i < pat.Length; i++)
-                {
-                    char c = pat[i];
-                    if (c == '%') rx.Append(".*?");
-                    else if (c == '_') rx.Append('.');
-                    else if (c == '[') { int j = pat.IndexOf(']', i); if (j < 0) j = pat.Length - 1; rx.Append(pat, i, j - i + 1); i = j; }
-                    else rx.Append(Regex.Escape(c.ToString()));
-                }
-                var m = Regex.Match(S(a[1]), rx.ToString(), RegexOptions.IgnoreCase);
-                return m.Success ? (long)(m.Index + 1) : 0L;
-            });
             F(db, "left_", a => a[0] == null || a[1] == null ? null : S(a[0]).Substring(0, (int)Math.Clamp(L(a[1]), 0, S(a[0]).Length)));
             F(db, "right_", a => { if (a[0] == null || a[1] == null) return null; var s = S(a[0]); int n = (int)Math.Clamp(L(a[1]), 0, s.Length); return s.Substring(s.Length - n); });
             F(db, "floor_", a => a[0] == null ? null : a[0] is long ? a[0] : Math.Floor(D(a[0])));
             F(db, "ceiling_", a => a[0] == null ? null : a[0] is long ? a[0] : Math.Ceiling(D(a[0])));
             F(db, "power_", a => a[0] == null || a[1] == null ? null : Math.Pow(D(a[0]), D(a[1])));
             F(db, "sqrt_", a => a[0] == null ? null : Math.Sqrt(D(a[0])));
-            F(db, "square_", a => a[0] == null ? null : D(a[0]) * D(a[0]));
-            F(db, "ln_", a => a[0] == null ? null : Math.Log(D(a[0])));
-            F(db, "exp_", a => a[0] == null ? null : Math.Exp(D(a[0])));
-            F(db, "round_trunc_", a => a[0] == null ? null : a[0] is long ? a[0] : Math.Truncate(D(a[0]) * Math.Pow(10, L(a[1]))) / Math.Pow(10, L(a[1])));
             F(db, "concat_", a => string.Concat(a.Select(x => S(x) ?? "")));
-            F(db, "concat_ws_", a => string.Join(S(a[0]) ?? "", a.Skip(1).Where(x => x != null).Select(S)));
-            F(db, "space_", a => a[0] == null ? null : new string(' ', (int)Math.Max(0, L(a[0]))));
-            F(db, "replicate_", a => a[0] == null || a[1] == null ? null : string.Concat(Enumerable.Repeat(S(a[0]), (int)Math.Max(0, L(a[1])))));
-            F(db, "reverse_", a => a[0] == null ? null : new string(S(a[0]).Reverse().ToArray()));
-            F(db, "stuff_", a =>
-            {
-                if (a[0] == null) return null;
-                var s = S(a[0]); int st = (int)L(a[1]) - 1, n = (int)L(a[2]);
-                if (st < 0 || st > s.Length) return null;
-                return s.Substring(0, st) + (S(a[3]) ?? "") + s.Substring(Math.Min(s.Length, st + n));
-            });
             db.CreateFunction<object, object, object, object>("replace", (s, f, r) =>
             {
                 if (s is DBNull || f is DBNull || r is DBNull) return DBNull.Value;
                 var ff = S(f);
                 return ff.Length == 0 ? S(s) : S(s).Replace(ff, S(r), StringComparison.OrdinalIgnoreCase);
             }, true);
-            F(db, "isnumeric_", a => a[0] is long or double ? 1L : a[0] != null && double.TryParse(S(a[0]), NumberStyles.Any, Inv, out _) ? 1L : 0L);
-            F(db, "str_", a => a[0] == null ? null : Math.Round(D(a[0]), a.Length > 2 ? (int)L(a[2]) : 0).ToString("F" + (a.Length > 2 ? L(a[2]) : 0), Inv).PadLeft(a.Length > 1 ? (int)L(a[1]) : 10));
-            F(db, "format_", a =>
-            {
-                if (a[0] == null) return null;
-                var fmt = S(a[1]);
-                if (a[0] is string s) { try { return Conv.ParseDate(s).ToString(fmt, Inv); } catch (SqlError) { return s; } }
-                return a[0] is long l ? l.ToString(fmt, Inv) : D(a[0]).ToString(fmt, Inv);
-            });
-            F(db, "serverproperty_", a => (S(a[0]) ?? "").ToLowerInvariant() switch
-            {
-                "productversion" => "16.0.1000.6", "productlevel" => "RTM", "edition" => "Developer Edition (64-bit)", "engineedition" => 3L,
-                "servername" or "machinename" => "localhost", "collation" => "SQL_Latin1_General_CP1_CI_AS", "productmajorversion" => "16",
-                "isfulltextinstalled" or "isclustered" or "ishadrenabled" => 0L, _ => null
-            });
-            F(db, "objectid_", a =>
-            {
-                var n = S(a[0]); if (n == null) return null;
-                n = n.Split('.').Last().Trim('[', ']', '"');
-                return cat.HasObject(n) ? (long)(Math.Abs(n.ToLowerInvariant().GetHashCode()) % 1000000000 + 1) : null;
-            });
             F(db, "tobit_", a => a[0] == null ? null : a[0] is string s ? (s.Equals("true", StringComparison.OrdinalIgnoreCase) ? 1L : s.Equals("false", StringComparison.OrdinalIgnoreCase) ? 0L : D(s) != 0 ? 1L : 0L) : D(a[0]) != 0 ? 1L : 0L);
             F(db, "totext_", a => { if (a[0] == null) return null; var s = S(a[0]); int n = (int)L(a[1]); return s.Length > n ? s.Substring(0, n) : s; });
             F(db, "todatetime_", a => a[0] == null ? null : Conv.Dt(Conv.ParseDate(a[0])));
             F(db, "todate_", a => a[0] == null ? null : Conv.ParseDate(a[0]).ToString("yyyy-MM-dd", Inv));
             F(db, "totime_", a => a[0] == null ? null : a[0] is string s && TimeSpan.TryParse(s, Inv, out var ts) ? ts.ToString("hh\\:mm\\:ss\\.fffffff", Inv) : Conv.ParseDate(a[0]).ToString("HH:mm:ss.fffffff", Inv));
-            F(db, "eomonth_", a => { if (a[0] == null) return null; var d = Conv.ParseDate(a[0]); return new DateTime(d.Year, d.Month, DateTime.DaysInMonth(d.Year, d.Month)).ToString("yyyy-MM-dd", Inv); });
             F(db, "dateadd_", a =>
             {
                 if (a[1] == null || a[2] == null) return null;
@@ -471,24 +324,6 @@ namespace SqlServerStandIn
                     "millisecond" => d.AddMilliseconds(ni), _ => throw new SqlError(155, "'" + S(a[0]) + "' is not a recognized dateadd option.")
                 };
                 return Conv.Dt(d);
-            });
-            F(db, "datediff_", a =>
-            {
-                if (a[1] == null || a[2] == null) return null;
-                var x = Conv.ParseDate(a[1]); var y = Conv.ParseDate(a[2]);
-                return Part(S(a[0])) switch
-                {
-                    "year" => (long)(y.Year - x.Year),
-                    "quarter" => (long)((y.Year - x.Year) * 4 + (y.Month - 1) / 3 - (x.Month - 1) / 3),
-                    "month" => (long)((y.Year - x.Year) * 12 + y.Month - x.Month),
-                    "week" => (long)((y.Date.AddDays(-(int)y.DayOfWeek) - x.Date.AddDays(-(int)x.DayOfWeek)).Days / 7),
-                    "day" => (long)(y.Date - x.Date).Days,
-                    "hour" => (long)((Trunc(y, TimeSpan.TicksPerHour) - Trunc(x, TimeSpan.TicksPerHour)) / TimeSpan.TicksPerHour),
-                    "minute" => (long)((Trunc(y, TimeSpan.TicksPerMinute) - Trunc(x, TimeSpan.TicksPerMinute)) / TimeSpan.TicksPerMinute),
-                    "second" => (long)((Trunc(y, TimeSpan.TicksPerSecond) - Trunc(x, TimeSpan.TicksPerSecond)) / TimeSpan.TicksPerSecond),
-                    "millisecond" => (long)((Trunc(y, TimeSpan.TicksPerMillisecond) - Trunc(x, TimeSpan.TicksPerMillisecond)) / TimeSpan.TicksPerMillisecond),
-                    _ => throw new SqlError(155, "'" + S(a[0]) + "' is not a recognized datediff option.")
-                };
             });
             F(db, "datepart_", a =>
             {
@@ -503,8 +338,6 @@ namespace SqlServerStandIn
                 };
             });
         }
-
-        static long Trunc(DateTime d, long unit) => d.Ticks - d.Ticks % unit;
 
         static string Part(string p) => (p ?? "").ToLowerInvariant() switch
         {

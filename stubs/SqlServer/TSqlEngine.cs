@@ -8,17 +8,15 @@
 //     [D] datetime2 NOT NULL DEFAULT (getdate()), ..., CONSTRAINT [PK_T] PRIMARY KEY ([Id]),
 //     CONSTRAINT [FK_T_U_UId] FOREIGN KEY ([UId]) REFERENCES [U] ([UId]) ON DELETE CASCADE, UNIQUE (...) );
 //   CREATE [UNIQUE] [NONCLUSTERED] INDEX [IX_..] ON [T] ([C] [ASC|DESC], ...) [WHERE [C] IS NOT NULL];
-//   CREATE VIEW name AS SELECT ...;   CREATE PROCEDURE ... (below);   CREATE OR ALTER / ALTER VIEW|PROCEDURE;
-//   DROP TABLE|VIEW|PROCEDURE|INDEX [IF EXISTS] name;   ALTER TABLE t ADD column-definition;
+//   CREATE VIEW name AS SELECT ...;   CREATE PROCEDURE ... (below);
 //   INSERT INTO ... VALUES (...) seeds;   SET IDENTITY_INSERT [T] ON|OFF;   SET ANSI_NULLS/QUOTED_IDENTIFIER ... (ignored);
 //   USE, PRINT (ignored). An int/bigint IDENTITY column must be the primary key. CHECK constraints are not enforced.
-//   ALTER TABLE ... ADD CONSTRAINT is ignored (write foreign keys inside CREATE TABLE).
 //
 // Stored procedures:
 //   CREATE PROCEDURE [dbo].[name] @a int, @b nvarchar(50) = NULL, @c bigint = 0, @d bigint OUTPUT AS BEGIN ... END
 //     (the parameter list may be in parentheses; defaults; OUTPUT).
 //   Every statement in a body ends with ';'. Blocks are BEGIN ... END (no ';' needed after END).
-//   SET NOCOUNT ON;                              (ignored inside procedures)
+//   SET NOCOUNT ON;                              no row counts from the procedure's statements
 //   DECLARE @x type [= expr];                    one variable per DECLARE
 //   SET @x = expr;                               expr may be a scalar sub-query (SELECT ...)
 //   SELECT @x = expr [, @y = expr] [FROM ... WHERE ...];   the last row wins; no row leaves the variables unchanged
@@ -33,19 +31,18 @@
 //   EXEC name @a, @b;   EXEC name @p = @x [OUTPUT];   EXEC @r = name ...;     another procedure of the schema
 //   Functions: GETDATE(), ISNULL(a,b), COALESCE, CAST(x AS t), CONVERT(t, x) (no style), LEN, CHARINDEX(sub, s[, start]),
 //     SUBSTRING(s, start, len), LEFT, RIGHT, LTRIM, RTRIM, TRIM, LOWER, UPPER, REPLACE, CONCAT(...),
-//     DATEADD(day|hour|minute|second|month|year|week|millisecond, n, d), DATEDIFF(day|second|..., a, b), DATEPART, YEAR,
-//     MONTH, DAY, ABS, ROUND(x,n), FLOOR, CEILING, POWER, SQRT, COUNT, COUNT_BIG, SUM, MAX, MIN, AVG, @@ROWCOUNT,
+//     DATEADD(day|hour|minute|second|month|year|week|millisecond, n, d), DATEPART, ABS, ROUND(x,n), FLOOR, CEILING, POWER, SQRT, COUNT, COUNT_BIG, SUM, MAX, MIN, AVG, @@ROWCOUNT,
 //     SCOPE_IDENTITY(), NEWID(), IIF, CASE, NULLIF.
 //   Query forms: TOP (n) / TOP (@n), ORDER BY ... DESC, GROUP BY, HAVING, DISTINCT, UNION [ALL], IN (...), LIKE, BETWEEN,
-//     sub-queries, INNER/LEFT JOIN, OFFSET ... FETCH, ROW_NUMBER() OVER (ORDER BY ...), WITH (NOLOCK) (ignored).
-//   Not in the subset: cursors, dynamic SQL, TRY/CATCH, temp tables and table variables, PIVOT, MERGE inside
+//     sub-queries, INNER/LEFT JOIN, ROW_NUMBER() OVER (ORDER BY ...), WITH (NOLOCK) (ignored).
+//   Not in the subset: cursors, dynamic SQL, RAISERROR/THROW, TRY/CATCH, temp tables and table variables, PIVOT, MERGE inside
 //     procedures, string '+' concatenation (use CONCAT; '+' next to a string literal or a string variable works),
 //     CONVERT styles, user functions, triggers, other window functions.
 //
 // Batches from clients: everything above, plus what EF Core 10 and SqlClient send: sp_executesql, SET options,
 // INSERT/UPDATE/DELETE ... OUTPUT INSERTED.x (as SQLite RETURNING), EF's MERGE ... USING (VALUES ...) ON 1=0 WHEN NOT
-// MATCHED THEN INSERT ... OUTPUT (one insert per row), BEGIN/COMMIT/ROLLBACK/SAVE TRANSACTION, a batch that starts
-// with a procedure name (an implicit EXEC), SELECT @@VERSION / SERVERPROPERTY(...).
+// MATCHED THEN INSERT ... OUTPUT (one insert per row), BEGIN/COMMIT/ROLLBACK TRANSACTION, a batch that starts
+// with a procedure name (an implicit EXEC).
 // Text compares case-insensitively (text columns are COLLATE NOCASE). Dates are kept as text
 // 'yyyy-MM-dd HH:mm:ss.fffffff' (local time, as GETDATE()). A statement it cannot run is logged on stderr and answered
 // with an error (208 unknown object, 207 unknown column, 102 syntax, 2627/2601 duplicate key, 547 constraint, 515 NULL).
@@ -72,7 +69,6 @@ namespace SqlServerStandIn
 
         public TableInfo Table(string name) { if (name == null) return null; lock (gate) return tables.TryGetValue(name, out var t) ? t : null; }
         public ProcInfo Proc(string name) { lock (gate) return procs.TryGetValue(name, out var p) ? p : null; }
-        public bool HasObject(string name) { lock (gate) return tables.ContainsKey(name) || procs.ContainsKey(name); }
 
         public static void EnsureMeta(SqliteConnection db)
         {
@@ -119,11 +115,6 @@ namespace SqlServerStandIn
             }
         }
 
-        public void DropTable(SqliteConnection db, string name)
-        {
-            lock (gate) { Engine.Exec(db, "DELETE FROM __tds_columns WHERE tbl = @t", ("@t", name)); tables.Remove(name); }
-        }
-
         public void SetProc(SqliteConnection db, ProcInfo p)
         {
             lock (gate)
@@ -131,11 +122,6 @@ namespace SqlServerStandIn
                 Engine.Exec(db, "INSERT OR REPLACE INTO __tds_procs VALUES (@n, @t)", ("@n", p.Name), ("@t", p.Text));
                 procs[p.Name] = p;
             }
-        }
-
-        public void DropProc(SqliteConnection db, string name)
-        {
-            lock (gate) { Engine.Exec(db, "DELETE FROM __tds_procs WHERE name = @n", ("@n", name)); procs.Remove(name); }
         }
     }
 
@@ -145,15 +131,14 @@ namespace SqlServerStandIn
     sealed class BlockStmt : Stmt { public List<Stmt> Body = new(); }
     sealed class IfStmt : Stmt { public List<Tok> Cond; public Stmt Then, Else; }
     sealed class WhileStmt : Stmt { public List<Tok> Cond; public Stmt Body; }
-    sealed class SimpleStmt : Stmt { public string Kind; } // BREAK, CONTINUE, NOOP
+    sealed class SimpleStmt : Stmt { public string Kind; } // BREAK, CONTINUE
     sealed class ReturnStmt : Stmt { public List<Tok> Expr; }
     sealed class DeclareStmt : Stmt { public List<(string name, SqlType type, List<Tok> init)> Vars = new(); }
     sealed class SetVarStmt : Stmt { public string Var; public string Op; public List<Tok> Expr; }
     sealed class SetOptionStmt : Stmt { }
     sealed class ExecStmt : Stmt { public string Proc; public string ReturnVar; public List<(string name, List<Tok> expr, bool output)> Args = new(); }
     sealed class SqlStmt : Stmt { }
-    sealed class CreateProcStmt : Stmt { public ProcInfo Proc; public bool Replace; }
-    sealed class RaiseStmt : Stmt { public List<Tok> Args; }
+    sealed class CreateProcStmt : Stmt { public ProcInfo Proc; }
 
     static class Parser
     {
@@ -180,8 +165,7 @@ namespace SqlServerStandIn
         public static ProcInfo ParseProcedure(List<Tok> t, string source)
         {
             int i = 0;
-            if (t[i].Is("CREATE")) { i++; if (t[i].Is("OR")) i += 2; }
-            else if (t[i].Is("ALTER")) i++;
+            if (t[i].Is("CREATE")) i++;
             if (!t[i].IsAny("PROCEDURE", "PROC")) throw new SqlError(102, "Incorrect syntax near '" + t[i].V + "'.");
             i++;
             var p = new ProcInfo { Name = t[i].V, Text = source };
@@ -197,15 +181,14 @@ namespace SqlServerStandIn
                 if (i < t.Count && t[i].IsOp("="))
                 {
                     i++; int st = i;
-                    while (i < t.Count && !(t[i].K == TK.Comma || t[i].K == TK.RP || t[i].IsAny("OUTPUT", "OUT", "AS", "READONLY", "WITH"))) i++;
+                    while (i < t.Count && !(t[i].K == TK.Comma || t[i].K == TK.RP || t[i].IsAny("OUTPUT", "OUT", "AS"))) i++;
                     pp.Default = t.GetRange(st, i - st);
                 }
-                while (i < t.Count && t[i].IsAny("OUTPUT", "OUT", "READONLY")) { if (!t[i].Is("READONLY")) pp.Output = true; i++; }
+                if (i < t.Count && t[i].IsAny("OUTPUT", "OUT")) { pp.Output = true; i++; }
                 p.Params.Add(pp);
                 if (i < t.Count && t[i].K == TK.Comma) i++;
             }
             if (paren && i < t.Count && t[i].K == TK.RP) i++;
-            if (i < t.Count && t[i].Is("WITH")) { i++; while (i < t.Count && !t[i].Is("AS")) i++; }
             if (i >= t.Count || !t[i].Is("AS")) throw new SqlError(102, "Incorrect syntax near the procedure header of " + p.Name + ".");
             i++;
             p.Body = new List<Stmt>();
@@ -225,14 +208,7 @@ namespace SqlServerStandIn
             var first = t[i];
             bool merge = first.Is("MERGE");
             bool allowSelect = first.IsAny("INSERT", "WITH"), allowSet = first.Is("UPDATE"), allowDml = first.Is("WITH");
-            bool createRest = false;
-            if (first.IsAny("CREATE", "ALTER"))
-            {
-                int k = i + 1;
-                if (t.Count > k + 1 && t[k].Is("OR")) k += 2;
-                if (t.Count > k && t[k].IsAny("VIEW", "PROCEDURE", "PROC", "FUNCTION", "TRIGGER")) createRest = true;
-            }
-            if (createRest) return t.Count;
+            if (first.Is("CREATE") && t.Count > i + 1 && t[i + 1].IsAny("VIEW", "PROCEDURE", "PROC", "FUNCTION", "TRIGGER")) return t.Count;
             int d = 0, caseD = 0;
             int j = i + 1;
             for (; j < t.Count; j++)
@@ -254,7 +230,6 @@ namespace SqlServerStandIn
                 if (x.Is("SET") && allowSet) { allowSet = false; continue; }
                 if (allowDml && x.IsAny("INSERT", "UPDATE", "DELETE", "MERGE")) { allowDml = false; allowSelect = x.Is("INSERT"); allowSet = x.Is("UPDATE"); merge = x.Is("MERGE"); continue; }
                 if (x.Is("WITH") && !(j + 2 < t.Count && t[j + 1].IsName && (t[j + 2].Is("AS") || t[j + 2].K == TK.LP))) continue;
-                if (x.Is("SET") && first.Is("DELETE")) return j;
                 return j;
             }
             return j;
@@ -281,7 +256,6 @@ namespace SqlServerStandIn
         public static Stmt ParseStmt(List<Tok> t, ref int i, string src)
         {
             int st = i;
-            var x = t[i];
             Stmt s = Parse1(t, ref i, src);
             s.Source = src;
             s.Toks ??= Range(t, st, Math.Max(st + 1, Math.Min(i, t.Count)));
@@ -330,10 +304,9 @@ namespace SqlServerStandIn
                 i++;
                 int st = i;
                 if (i < t.Count && t[i].K != TK.Semi && !StartsStmt(t, i)) i = StmtEnd(t, i - 1);
-                if (i < t.Count && t[i].K == TK.Semi && false) i++;
                 return new ReturnStmt { Expr = Range(t, st, i) };
             }
-            if (x.IsAny("DECLARE"))
+            if (x.Is("DECLARE"))
             {
                 int end = StmtEnd(t, i);
                 var s = new DeclareStmt();
@@ -361,17 +334,10 @@ namespace SqlServerStandIn
                 i = end;
                 return s;
             }
-            if (x.Is("SET") || x.IsAny("USE", "PRINT", "GRANT") || (x.Is("DECLARE")))
+            if (x.Is("SET") || x.IsAny("USE", "PRINT", "GRANT"))
             {
                 int end = StmtEnd(t, i);
                 var s = new SetOptionStmt { Toks = Range(t, i, end) };
-                i = end;
-                return s;
-            }
-            if (x.IsAny("RAISERROR", "THROW"))
-            {
-                int end = StmtEnd(t, i);
-                var s = new RaiseStmt { Toks = Range(t, i, end), Args = Range(t, i + 1, end) };
                 i = end;
                 return s;
             }
@@ -394,21 +360,15 @@ namespace SqlServerStandIn
                 i = end;
                 return s;
             }
-            if ((x.IsAny("CREATE", "ALTER")) && next != null)
+            if (x.Is("CREATE") && next != null && next.IsAny("PROCEDURE", "PROC"))
             {
-                int k = i + 1;
-                bool replace = x.Is("ALTER");
-                if (t[k].Is("OR") && k + 1 < t.Count && t[k + 1].Is("ALTER")) { k += 2; replace = true; }
-                if (t[k].IsAny("PROCEDURE", "PROC"))
-                {
-                    // the procedure is parsed from its own text, as Catalog.Load does, so that its statements' token
-                    // positions count from the start of that text
-                    var sub = Range(t, i, t.Count);
-                    var text = src.Substring(t[i].Pos);
-                    var p = ParseProcedure(Lexer.Normalize(Lexer.Lex(text)), text);
-                    i = t.Count;
-                    return new CreateProcStmt { Proc = p, Replace = replace, Toks = sub };
-                }
+                // the procedure is parsed from its own text, as Catalog.Load does, so that its statements' token
+                // positions count from the start of that text
+                var sub = Range(t, i, t.Count);
+                var text = src.Substring(t[i].Pos);
+                var p = ParseProcedure(Lexer.Normalize(Lexer.Lex(text)), text);
+                i = t.Count;
+                return new CreateProcStmt { Proc = p, Toks = sub };
             }
             {
                 int end = StmtEnd(t, i);
@@ -455,11 +415,9 @@ namespace SqlServerStandIn
         public int TranCount;
         public long TxId;
         static long txCounter;
-        readonly List<string> savepoints = new();
         long rowCount;
         int procDepth;
         IResults outp = new NullResults();
-        public bool Loading;
 
         public static readonly object LogGate = new();
         static readonly bool Trace = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_TRACE") == "1";
@@ -480,7 +438,7 @@ namespace SqlServerStandIn
             Db = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = dataFile, Pooling = false, DefaultTimeout = 60 }.ToString());
             Db.Open();
             Exec(Db, "PRAGMA foreign_keys = ON");
-            Functions.Register(Db, cat);
+            Functions.Register(Db);
         }
 
         public void Dispose() { try { Db.Dispose(); } catch { } }
@@ -496,7 +454,7 @@ namespace SqlServerStandIn
         /// <summary>Connection reset (pooled connection reused): roll back and restore the session options.</summary>
         public void Reset()
         {
-            if (TranCount > 0) { try { Exec(Db, "ROLLBACK"); } catch { } TranCount = 0; savepoints.Clear(); }
+            if (TranCount > 0) { try { Exec(Db, "ROLLBACK"); } catch { } TranCount = 0; }
             NoCount = false;
         }
 
@@ -630,7 +588,7 @@ namespace SqlServerStandIn
                         if (fl == Flow.Return) return fl;
                     }
                     return Flow.Next;
-                case SimpleStmt sm: return sm.Kind == "BREAK" ? Flow.Break : sm.Kind == "CONTINUE" ? Flow.Continue : Flow.Next;
+                case SimpleStmt sm: return sm.Kind == "BREAK" ? Flow.Break : Flow.Continue;
                 case ReturnStmt r:
                     if (env.TryGetValue("@__return", out var rv) && r.Expr.Count > 0) rv.Value = Conv.Coerce(Eval(r.Expr, env, SqlType.Int), SqlType.Int);
                     return Flow.Return;
@@ -653,19 +611,9 @@ namespace SqlServerStandIn
                     return Flow.Next;
                 }
                 case SetOptionStmt o: SetOption(o.Toks); return Flow.Next;
-                case RaiseStmt ra:
-                {
-                    var args = Lexer.SplitCommas(ra.Args, 0, ra.Args.Count);
-                    if (args.Count == 0) throw new SqlError(50000, "An error was raised.");
-                    bool isThrow = ra.Toks[0].Is("THROW");
-                    var msg = Conv.ToText(Eval(ra.Args.GetRange(args[isThrow ? 1 : 0].s, args[isThrow ? 1 : 0].e - args[isThrow ? 1 : 0].s), env, SqlType.NVarChar));
-                    int sev = isThrow ? 16 : Convert.ToInt32(Eval(ra.Args.GetRange(args[1].s, args[1].e - args[1].s), env, SqlType.Int));
-                    if (sev > 10) throw new SqlError(isThrow ? Convert.ToInt32(Eval(ra.Args.GetRange(args[0].s, args[0].e - args[0].s), env, SqlType.Int)) : 50000, msg);
-                    return Flow.Next;
-                }
                 case ExecStmt ex: RunExec(ex, env); return Flow.Next;
                 case CreateProcStmt cp:
-                    if (!cp.Replace && Cat.Proc(cp.Proc.Name) != null) throw new SqlError(2714, "There is already an object named '" + cp.Proc.Name + "' in the database.");
+                    if (Cat.Proc(cp.Proc.Name) != null) throw new SqlError(2714, "There is already an object named '" + cp.Proc.Name + "' in the database.");
                     Cat.SetProc(Db, cp.Proc);
                     return Flow.Next;
                 case SqlStmt q: RunSql(q.Toks, env); return Flow.Next;
@@ -683,20 +631,10 @@ namespace SqlServerStandIn
         {
             if (ex.Proc.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase)) throw new SqlError(102, "Dynamic SQL is not in the stand-in's T-SQL subset.");
             var p = Cat.Proc(ex.Proc) ?? throw new SqlError(2812, "Could not find stored procedure '" + ex.Proc + "'.");
-            var args = ex.Args.Select(a => (a.name, (Func<object>)(() => a.expr.Count == 1 && a.expr[0].Is("DEFAULT") ? null : Eval(a.expr, env, null)))).ToList();
-            // DEFAULT keyword: leave the parameter to its default
-            var realArgs = new List<(string, Func<object>)>();
-            for (int i = 0; i < ex.Args.Count; i++)
-            {
-                var a = ex.Args[i];
-                if (a.expr.Count == 1 && a.expr[0].Is("DEFAULT"))
-                {
-                    if (a.name == null) { var pp = p.Params.ElementAtOrDefault(i); if (pp != null && pp.Default != null) { var dflt = pp.Default; realArgs.Add((pp.Name, () => Eval(dflt, env, pp.Type))); } }
-                    continue;
-                }
-                realArgs.Add(args[i]);
-            }
-            var penv = BindArgs(p, realArgs);
+            // @p = DEFAULT: leave the parameter to its default
+            var args = ex.Args.Where(a => !(a.name != null && a.expr.Count == 1 && a.expr[0].Is("DEFAULT")))
+                .Select(a => (a.name, (Func<object>)(() => Eval(a.expr, env, null)))).ToList();
+            var penv = BindArgs(p, args);
             int ret = Call(p, penv);
             for (int i = 0; i < ex.Args.Count; i++)
             {
@@ -719,9 +657,9 @@ namespace SqlServerStandIn
             foreach (var x in toks)
             {
                 if (x.K != TK.Var && !(x.K == TK.SysVar)) continue;
-                string n = x.K == TK.SysVar ? (x.V.Equals("@@ROWCOUNT", StringComparison.OrdinalIgnoreCase) ? "@__rowcount" : x.V.Equals("@@TRANCOUNT", StringComparison.OrdinalIgnoreCase) ? "@__trancount" : null) : x.V.ToLowerInvariant();
+                string n = x.K == TK.SysVar ? (x.V.Equals("@@ROWCOUNT", StringComparison.OrdinalIgnoreCase) ? "@__rowcount" : null) : x.V.ToLowerInvariant();
                 if (n == null || !seen.Add(n)) continue;
-                object v = n == "@__rowcount" ? rowCount : n == "@__trancount" ? TranCount : env.TryGetValue(n, out var vv) ? vv.Value : throw new SqlError(137, "Must declare the scalar variable \"" + x.V + "\".");
+                object v = n == "@__rowcount" ? rowCount : env.TryGetValue(n, out var vv) ? vv.Value : throw new SqlError(137, "Must declare the scalar variable \"" + x.V + "\".");
                 cmd.Parameters.AddWithValue(n, v ?? DBNull.Value);
             }
             return cmd;
@@ -804,8 +742,8 @@ namespace SqlServerStandIn
             }
             if (first.IsAny("INSERT", "UPDATE", "DELETE")) { Dml(t, env); return; }
             if (first.Is("MERGE")) { Merge(t, env); return; }
-            if (first.IsAny("BEGIN", "COMMIT", "ROLLBACK", "SAVE")) { Transaction(t); return; }
-            if (first.IsAny("CREATE", "DROP", "ALTER", "TRUNCATE")) { Ddl(t, env); return; }
+            if (first.IsAny("BEGIN", "COMMIT", "ROLLBACK")) { Transaction(t); return; }
+            if (first.Is("CREATE")) { Ddl(t, env); return; }
             if (first.IsAny("END", "ELSE")) throw new SqlError(156, "Incorrect syntax near the keyword '" + first.V + "'.");
             throw new SqlError(102, "Incorrect syntax near '" + first.V + "' (not in the stand-in's T-SQL subset).");
         }
@@ -843,9 +781,9 @@ namespace SqlServerStandIn
         }
 
         /// <summary>Runs a statement that returns rows and sends them. types: known column types (OUTPUT), else inferred.</summary>
-        List<object[]> Query(List<Tok> t, Dictionary<string, Var> env, int sel, List<(string name, SqlType type)> known, bool send = true, string sqlOverride = null)
+        void Query(List<Tok> t, Dictionary<string, Var> env, int sel, List<(string name, SqlType type)> known)
         {
-            var sql = sqlOverride ?? Translator.Translate(t, VarTypes(env));
+            var sql = Translator.Translate(t, VarTypes(env));
             var rows = new List<object[]>();
             var names = new List<string>();
             try
@@ -861,7 +799,6 @@ namespace SqlServerStandIn
                 }
             }
             catch (SqliteException e) { throw Map(e, sql); }
-            if (!send) return rows;
             List<(string name, SqlType type)> inferred = known;
             if (inferred == null && sel >= 0)
             {
@@ -870,14 +807,7 @@ namespace SqlServerStandIn
             }
             var cols = new List<(string, SqlType)>();
             for (int k = 0; k < names.Count; k++)
-            {
-                SqlType ty = null;
-                string name = names[k];
-                if (inferred != null && inferred.Count == names.Count) { ty = inferred[k].type; if (known != null) name = inferred[k].name; }
-                else if (inferred != null) ty = inferred.FirstOrDefault(c => string.Equals(c.name, names[k], StringComparison.OrdinalIgnoreCase)).type;
-                if (ty == null) ty = GuessType(rows, k);
-                cols.Add((name, ty));
-            }
+                cols.Add((known != null && known.Count == names.Count ? known[k].name : names[k], InferredType(inferred, names, k) ?? GuessType(rows, k)));
             for (int n = 0; n < rows.Count; n++)
                 for (int k = 0; k < cols.Count; k++)
                 {
@@ -887,8 +817,12 @@ namespace SqlServerStandIn
                 }
             outp.ResultSet(cols, rows);
             Done(t[0], rows.Count, true);
-            return rows;
         }
+
+        /// <summary>The inferred type of result column k: by position when the counts agree, else by name; null if unknown.</summary>
+        static SqlType InferredType(List<(string name, SqlType type)> inferred, List<string> names, int k) =>
+            inferred == null ? null : inferred.Count == names.Count ? inferred[k].type
+                : inferred.FirstOrDefault(c => string.Equals(c.name, names[k], StringComparison.OrdinalIgnoreCase)).type;
 
         static SqlType GuessType(List<object[]> rows, int k)
         {
@@ -909,23 +843,18 @@ namespace SqlServerStandIn
             int k = 1;
             if (first.Is("INSERT") && k < t.Count && t[k].Is("INTO")) k++;
             if (first.Is("DELETE") && k < t.Count && t[k].Is("FROM")) k++;
-            if (first.Is("UPDATE") || first.Is("DELETE"))
-            {
-                // UPDATE t SET ... FROM ... / DELETE t FROM ...: only the plain forms
-                if (first.Is("DELETE") && k < t.Count && t[k].IsName && k + 1 < t.Count && t[k + 1].Is("FROM")) throw new SqlError(102, "DELETE alias FROM ... is not in the stand-in's T-SQL subset.");
-            }
+            // DELETE t FROM ...: only the plain form
+            if (first.Is("DELETE") && k < t.Count && t[k].IsName && k + 1 < t.Count && t[k + 1].Is("FROM")) throw new SqlError(102, "DELETE alias FROM ... is not in the stand-in's T-SQL subset.");
             string table = t[k].V;
-            if (first.Is("TRUNCATE")) table = t[2].V;
             int outIdx = -1, d = 0;
             for (int i = k; i < t.Count; i++) { if (t[i].K == TK.LP) d++; else if (t[i].K == TK.RP) d--; else if (d == 0 && t[i].Is("OUTPUT")) { outIdx = i; break; } }
             if (outIdx < 0)
             {
-                var q = t;
                 if (first.Is("UPDATE") && HasFromClause(t)) throw new SqlError(102, "UPDATE ... FROM is not in the stand-in's T-SQL subset; use UPDATE t SET c = (SELECT ...) WHERE ....");
-                var sql = Translator.Translate(q, VarTypes(env));
+                var sql = Translator.Translate(t, VarTypes(env));
                 try
                 {
-                    using var cmd = Command(sql, q, env);
+                    using var cmd = Command(sql, t, env);
                     long n = cmd.ExecuteNonQuery();
                     Done(first, n, true);
                 }
@@ -943,7 +872,7 @@ namespace SqlServerStandIn
             var ret = new List<Tok>();
             foreach (var x in outList)
             {
-                if (x.IsName && (string.Equals(x.V, "INSERTED", StringComparison.OrdinalIgnoreCase) || string.Equals(x.V, "DELETED", StringComparison.OrdinalIgnoreCase)) && ret.Count >= 0) { ret.Add(null); continue; }
+                if (x.IsName && (string.Equals(x.V, "INSERTED", StringComparison.OrdinalIgnoreCase) || string.Equals(x.V, "DELETED", StringComparison.OrdinalIgnoreCase))) { ret.Add(null); continue; }
                 if (x.K == TK.Dot && ret.Count > 0 && ret[^1] == null) { ret.RemoveAt(ret.Count - 1); continue; }
                 ret.Add(x);
             }
@@ -964,9 +893,8 @@ namespace SqlServerStandIn
                 string name = outList[e - 1].IsName ? outList[e - 1].V : "";
                 int ee = e;
                 if (e - s >= 2 && outList[e - 2].Is("AS")) ee = e - 2;
-                known.Add((name, inf.Expr(outList, s, ee, scope) ?? (e - s == 1 && outList[s].K == TK.Num ? SqlType.Int : null)));
+                known.Add((name, inf.Expr(outList, s, ee, scope) ?? SqlType.Int));
             }
-            if (known.Any(x => x.Item2 == null)) known = known.Select(x => (x.Item1, x.Item2 ?? SqlType.Int)).ToList();
             Query(stmt, env, -1, known);
         }
 
@@ -1051,7 +979,6 @@ namespace SqlServerStandIn
             {
                 Exec(Db, "BEGIN IMMEDIATE");
                 TxId = System.Threading.Interlocked.Increment(ref txCounter);
-                savepoints.Clear();
                 outp.TranChange(8, 0, TxId);
             }
             TranCount++;
@@ -1063,38 +990,23 @@ namespace SqlServerStandIn
             if (--TranCount == 0) { Exec(Db, "COMMIT"); outp.TranChange(9, TxId, 0); }
         }
 
-        public void Rollback(string name)
+        public void Rollback()
         {
             if (TranCount == 0) throw new SqlError(3903, "The ROLLBACK TRANSACTION request has no corresponding BEGIN TRANSACTION.");
-            if (name != null && savepoints.Contains(name, StringComparer.OrdinalIgnoreCase))
-            {
-                Exec(Db, "ROLLBACK TO \"" + name.Replace("\"", "") + "\"");
-                return;
-            }
             Exec(Db, "ROLLBACK");
-            TranCount = 0; savepoints.Clear();
+            TranCount = 0;
             outp.TranChange(10, TxId, 0);
-        }
-
-        public void Save(string name)
-        {
-            if (TranCount == 0) throw new SqlError(628, "Cannot issue SAVE TRANSACTION when there is no active transaction.");
-            Exec(Db, "SAVEPOINT \"" + name.Replace("\"", "") + "\"");
-            savepoints.Add(name);
         }
 
         public void SetResults(IResults r) => outp = r;
 
+        /// <summary>BEGIN TRAN, COMMIT, ROLLBACK (the whole transaction).</summary>
         void Transaction(List<Tok> t)
         {
-            int k = 1;
-            if (k < t.Count && t[k].IsAny("TRAN", "TRANSACTION", "WORK")) k++;
-            string name = k < t.Count && (t[k].IsName || t[k].K == TK.Var) && t[k].K != TK.Semi ? t[k].V : null;
             var w = t[0];
             if (w.Is("BEGIN")) Begin();
             else if (w.Is("COMMIT")) Commit();
-            else if (w.Is("ROLLBACK")) Rollback(name);
-            else if (w.Is("SAVE")) Save(name ?? throw new SqlError(102, "SAVE TRANSACTION needs a name."));
+            else Rollback();
             rowCount = 0;
         }
     }

@@ -227,7 +227,6 @@ namespace SqlServerStandIn
 
         public bool IsIntFamily => Name is "int" or "bigint" or "smallint" or "tinyint";
         public bool IsText => Name is "nvarchar" or "varchar" or "nchar" or "char" or "ntext" or "text" or "xml" or "sysname" or "sql_variant";
-        public bool IsDate => Name is "datetime" or "datetime2" or "smalldatetime" or "date" or "time" or "datetimeoffset";
         public bool IsDecimal => Name is "decimal" or "numeric" or "money" or "smallmoney";
         public bool IsBinary => Name is "varbinary" or "binary" or "image" or "rowversion" or "timestamp";
 
@@ -272,8 +271,7 @@ namespace SqlServerStandIn
             int A(int k, int d) => args.Count > k ? (args[k].Equals("max", StringComparison.OrdinalIgnoreCase) ? -1 : int.Parse(args[k], CultureInfo.InvariantCulture)) : d;
             switch (name)
             {
-                case "nvarchar": case "varchar": case "varbinary": return new SqlType(name, A(0, name == "nvarchar" ? 1 : 1));
-                case "nchar": case "char": case "binary": return new SqlType(name, A(0, 1));
+                case "nvarchar": case "varchar": case "varbinary": case "nchar": case "char": case "binary": return new SqlType(name, A(0, 1));
                 case "decimal": case "numeric": case "dec": return new SqlType(name == "dec" ? "decimal" : name, 0, A(0, 18), A(1, 0));
                 case "datetime2": case "time": case "datetimeoffset": return new SqlType(name, 0, 0, A(0, 7));
                 case "integer": return new SqlType("int");
@@ -622,9 +620,7 @@ namespace SqlServerStandIn
                         return long.TryParse(f.V, out var lv) && lv > int.MaxValue ? SqlType.BigInt : SqlType.Int;
                     case TK.Str: return new SqlType(f.N ? "nvarchar" : "varchar", Math.Max(1, f.V.Length));
                     case TK.Var: return scope.VarType?.Invoke(f.V);
-                    case TK.SysVar:
-                        var sv = f.V.ToUpperInvariant();
-                        return sv is "@@ROWCOUNT" or "@@TRANCOUNT" or "@@SPID" or "@@ERROR" or "@@FETCH_STATUS" ? SqlType.Int : sv == "@@IDENTITY" ? SqlType.Numeric38 : new SqlType("nvarchar", 300);
+                    case TK.SysVar: return SqlType.Int; // @@ROWCOUNT; any other @@ name is read as 0
                     case TK.Hex: return new SqlType("varbinary", f.V.Length / 2);
                     case TK.Ident or TK.QIdent:
                         if (f.Is("NULL")) return null;
@@ -710,23 +706,16 @@ namespace SqlServerStandIn
                     }
                     case "COALESCE": { SqlType r = null; for (int k = 0; k < args.Count; k++) r = Wider(r, Arg(k)); return r; }
                     case "IIF": return Wider(Arg(1), Arg(2));
-                    case "LEN": case "CHARINDEX": case "DATEDIFF": case "DATEPART": case "YEAR": case "MONTH": case "DAY": case "PATINDEX":
-                    case "DATALENGTH": case "ISNUMERIC": case "UNICODE": case "ASCII": case "OBJECT_ID": return SqlType.Int;
-                    case "DATEDIFF_BIG": return SqlType.BigInt;
+                    case "LEN": case "CHARINDEX": case "DATEPART": case "UNICODE": case "ASCII": return SqlType.Int;
                     case "DATEADD": { var a = Arg(2); return a == null || a.IsText ? SqlType.DateTime : a; }
                     case "GETDATE": case "GETUTCDATE": return SqlType.DateTime;
                     case "SYSDATETIME": case "SYSUTCDATETIME": return SqlType.DateTime2;
-                    case "SYSDATETIMEOFFSET": return new SqlType("datetimeoffset", 0, 0, 7);
                     case "NEWID": return SqlType.Guid;
                     case "SCOPE_IDENTITY": case "IDENT_CURRENT": return SqlType.Numeric38;
-                    case "POWER": case "SQRT": case "EXP": case "LOG": case "RAND": case "PI": case "SQUARE": return SqlType.Float;
+                    case "POWER": case "SQRT": return SqlType.Float;
                     case "LOWER": case "UPPER": case "LTRIM": case "RTRIM": case "TRIM": case "REPLACE": case "SUBSTRING": case "LEFT": case "RIGHT":
-                    case "REVERSE": case "STUFF": case "REPLICATE":
                     { var a = Arg(0); return a != null && a.IsText ? (a.Name.StartsWith("n") ? a : new SqlType("nvarchar", a.Len)) : SqlType.NVarChar; }
-                    case "CONCAT": case "CONCAT_WS": case "FORMAT": case "STR": case "SPACE": case "CHAR": case "NCHAR": case "DB_NAME":
-                    case "USER_NAME": case "SUSER_SNAME": case "STRING_AGG": case "DATENAME": return SqlType.NVarChar;
-                    case "SERVERPROPERTY": return null; // sql_variant: typed from the value
-                    case "EOMONTH": return new SqlType("date");
+                    case "CONCAT": case "CHAR": case "NCHAR": case "STRING_AGG": case "DATENAME": return SqlType.NVarChar;
                 }
                 return null;
             }
@@ -742,16 +731,13 @@ namespace SqlServerStandIn
 
         static readonly Dictionary<string, string> Renames = new(StringComparer.OrdinalIgnoreCase)
         {
-            ["ISNULL"] = "ifnull", ["LEN"] = "len_", ["DATALENGTH"] = "datalength_", ["CHARINDEX"] = "charindex_", ["SUBSTRING"] = "substr",
+            ["ISNULL"] = "ifnull", ["LEN"] = "len_", ["CHARINDEX"] = "charindex_", ["SUBSTRING"] = "substr",
             ["LEFT"] = "left_", ["RIGHT"] = "right_", ["GETDATE"] = "getdate_", ["SYSDATETIME"] = "getdate_", ["GETUTCDATE"] = "getutcdate_",
-            ["SYSUTCDATETIME"] = "getutcdate_", ["SYSDATETIMEOFFSET"] = "sysdto_", ["NEWID"] = "newid_", ["FLOOR"] = "floor_",
-            ["CEILING"] = "ceiling_", ["POWER"] = "power_", ["SQRT"] = "sqrt_", ["SQUARE"] = "square_", ["CONCAT"] = "concat_", ["SPACE"] = "space_",
-            ["REPLICATE"] = "replicate_", ["REVERSE"] = "reverse_", ["SCOPE_IDENTITY"] = "last_insert_rowid", ["COUNT_BIG"] = "count",
-            ["STRING_AGG"] = "group_concat", ["NCHAR"] = "char", ["ASCII"] = "unicode", ["ISNUMERIC"] = "isnumeric_",
-            ["SERVERPROPERTY"] = "serverproperty_", ["OBJECT_ID"] = "objectid_", ["DATEADD"] = "dateadd_", ["DATEDIFF"] = "datediff_",
-            ["DATEDIFF_BIG"] = "datediff_", ["DATEPART"] = "datepart_", ["DATENAME"] = "datepart_", ["EOMONTH"] = "eomonth_",
-            ["LOG"] = "ln_", ["EXP"] = "exp_", ["RAND"] = "rand_", ["PI"] = "pi_", ["STR"] = "str_", ["CONCAT_WS"] = "concat_ws_", ["STUFF"] = "stuff_",
-            ["PATINDEX"] = "patindex_", ["FORMAT"] = "format_",
+            ["SYSUTCDATETIME"] = "getutcdate_", ["NEWID"] = "newid_", ["FLOOR"] = "floor_",
+            ["CEILING"] = "ceiling_", ["POWER"] = "power_", ["SQRT"] = "sqrt_", ["CONCAT"] = "concat_",
+            ["SCOPE_IDENTITY"] = "last_insert_rowid", ["COUNT_BIG"] = "count",
+            ["STRING_AGG"] = "group_concat", ["NCHAR"] = "char", ["ASCII"] = "unicode",
+            ["DATEADD"] = "dateadd_", ["DATEPART"] = "datepart_", ["DATENAME"] = "datepart_",
         };
 
         static bool IsCmp(Tok t) => t != null && ((t.K == TK.Op && t.V is "=" or "<>" or "!=" or "<" or ">" or "<=" or ">=") || t.Is("LIKE"));
@@ -767,7 +753,6 @@ namespace SqlServerStandIn
                 if (x.K == TK.Ident && !x.Gen)
                 {
                     if (x.Is("SELECT")) { RewriteTop(t, i); continue; }
-                    if (x.Is("OFFSET") && i > 0) { RewriteOffset(t, i); continue; }
                     if (next != null && next.K == TK.LP)
                     {
                         if (x.IsAny("CONVERT", "TRY_CONVERT"))
@@ -783,43 +768,15 @@ namespace SqlServerStandIn
                             x = t[i];
                         }
                         if (x.IsAny("CAST", "TRY_CAST")) { RewriteCast(t, i); continue; }
-                        if (x.IsAny("DATEADD", "DATEDIFF", "DATEDIFF_BIG", "DATEPART", "DATENAME") && i + 2 < t.Count && t[i + 2].IsName)
+                        if (x.IsAny("DATEADD", "DATEPART", "DATENAME") && i + 2 < t.Count && t[i + 2].IsName)
                             t[i + 2] = new Tok(TK.Str, t[i + 2].V.ToLowerInvariant());
-                        if (x.IsAny("YEAR", "MONTH", "DAY"))
-                        {
-                            t.Insert(i + 2, new Tok(TK.Str, x.V.ToLowerInvariant())); t.Insert(i + 3, new Tok(TK.Comma, ","));
-                            t[i] = Tok.Kw("datepart_"); continue;
-                        }
-                        if (x.IsAny("DB_NAME", "USER_NAME", "SUSER_SNAME", "SUSER_NAME"))
-                        {
-                            int m = Lexer.Match(t, i + 1);
-                            t.RemoveRange(i, m - i + 1); t.Insert(i, new Tok(TK.Str, x.Is("DB_NAME") ? "TORSATRA" : "dbo")); continue;
-                        }
-                        if (x.Is("ROUND"))
-                        {
-                            int m = Lexer.Match(t, i + 1);
-                            var args = Lexer.SplitCommas(t, i + 2, m);
-                            if (args.Count == 3) { t.RemoveRange(args[1].e, m - args[1].e); t[i] = Tok.Kw("round_trunc_"); }
-                            continue;
-                        }
                         if (Renames.TryGetValue(x.V, out var rn)) { t[i] = Tok.Kw(rn); continue; }
                     }
                     if (x.Is("CURRENT_TIMESTAMP")) { t[i] = Tok.Kw("getdate_"); t.Insert(i + 1, new Tok(TK.LP, "(")); t.Insert(i + 2, new Tok(TK.RP, ")")); continue; }
-                    if (x.Is("COLLATE") && next != null) { t[i + 1] = Tok.Kw(next.V.Contains("_CS", StringComparison.OrdinalIgnoreCase) || next.V.EndsWith("BIN", StringComparison.OrdinalIgnoreCase) || next.V.EndsWith("BIN2", StringComparison.OrdinalIgnoreCase) ? "BINARY" : "NOCASE"); i++; continue; }
                 }
                 else if (x.K == TK.SysVar)
                 {
-                    switch (x.V.ToUpperInvariant())
-                    {
-                        case "@@ROWCOUNT": t[i] = new Tok(TK.Var, "@__rowcount"); break;
-                        case "@@TRANCOUNT": t[i] = new Tok(TK.Var, "@__trancount"); break;
-                        case "@@IDENTITY": t[i] = Tok.Kw("last_insert_rowid()"); break;
-                        case "@@VERSION": t[i] = new Tok(TK.Str, TdsServer.VersionText); break;
-                        case "@@SPID": t[i] = new Tok(TK.Num, "51"); break;
-                        case "@@SERVERNAME": t[i] = new Tok(TK.Str, "localhost"); break;
-                        case "@@LANGUAGE": t[i] = new Tok(TK.Str, "us_english"); break;
-                        default: t[i] = new Tok(TK.Num, "0"); break;
-                    }
+                    t[i] = x.V.Equals("@@ROWCOUNT", StringComparison.OrdinalIgnoreCase) ? new Tok(TK.Var, "@__rowcount") : new Tok(TK.Num, "0");
                 }
                 else if (x.K == TK.Op && x.V == "+" && i > 0 && next != null)
                 {
@@ -874,38 +831,6 @@ namespace SqlServerStandIn
             var ins = new List<Tok> { Tok.Kw("LIMIT") };
             ins.AddRange(expr);
             t.InsertRange(end, ins);
-        }
-
-        /// <summary>OFFSET x ROWS [FETCH NEXT y ROWS ONLY] -> LIMIT y OFFSET x.</summary>
-        static void RewriteOffset(List<Tok> t, int i)
-        {
-            int k = i + 1, d = 0;
-            var x = new List<Tok>();
-            for (; k < t.Count; k++)
-            {
-                if (t[k].K == TK.LP) d++; else if (t[k].K == TK.RP) d--;
-                if (d == 0 && t[k].IsAny("ROWS", "ROW")) break;
-                x.Add(t[k]);
-            }
-            if (k >= t.Count) return;
-            int end = k + 1;
-            var y = new List<Tok> { new Tok(TK.Num, "-1") };
-            if (end < t.Count && t[end].Is("FETCH"))
-            {
-                y.Clear();
-                k = end + 2; d = 0;
-                for (; k < t.Count; k++)
-                {
-                    if (t[k].K == TK.LP) d++; else if (t[k].K == TK.RP) d--;
-                    if (d == 0 && t[k].IsAny("ROWS", "ROW")) break;
-                    y.Add(t[k]);
-                }
-                end = k + 2; // ROWS ONLY
-            }
-            t.RemoveRange(i, Math.Min(end, t.Count) - i);
-            var ins = new List<Tok> { Tok.Kw("LIMIT") };
-            ins.AddRange(y); ins.Add(Tok.Kw("OFFSET")); ins.AddRange(x);
-            t.InsertRange(i, ins);
         }
 
         static void RewriteCast(List<Tok> t, int i)

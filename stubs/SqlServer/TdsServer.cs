@@ -16,7 +16,6 @@ namespace SqlServerStandIn
 {
     public sealed class TdsServer : IDisposable
     {
-        internal const string VersionText = "Microsoft SQL Server 2022 (RTM) - 16.0.1000.6 (X64) - stand-in on SQLite";
         readonly TcpListener listener;
         readonly string dataFile;
         readonly Catalog cat = new();
@@ -67,7 +66,6 @@ namespace SqlServerStandIn
                 else if (File.Exists(p)) files.Add(p);
                 else lock (Engine.LogGate) Console.Error.WriteLine("[SqlServerStandIn] schema path not found: " + p);
             }
-            e.Loading = true;
             int errors = 0;
             foreach (var f in files)
             {
@@ -77,7 +75,6 @@ namespace SqlServerStandIn
                     catch (SqlError) { errors++; }
                 }
             }
-            e.Loading = false;
             lock (Engine.LogGate) Console.Error.WriteLine("[SqlServerStandIn] schema loaded from " + files.Count + " file(s)" + (errors > 0 ? ", " + errors + " statement(s) failed (see above)" : ""));
         }
 
@@ -239,13 +236,7 @@ namespace SqlServerStandIn
                 {
                     case 5: r.U8(); engine.Begin(); break;
                     case 7: r.BVarChar(); while (engine.TranCount > 0) engine.Commit(); break;
-                    case 8:
-                    {
-                        var name = r.BVarChar();
-                        engine.Rollback(string.IsNullOrEmpty(name) ? null : name);
-                        break;
-                    }
-                    case 9: engine.Save(r.BVarChar()); break;
+                    case 8: r.BVarChar(); engine.Rollback(); break;
                     default: throw new SqlError(102, "Unsupported transaction manager request " + req + ".");
                 }
             }, 0xFD);
