@@ -409,10 +409,8 @@ namespace SqlServerStandIn
                     }
                     case 0x63: case 0x23: case 0x22:
                     {
-                        int n = U8();
-                        if (n == 0) return null;
-                        Pos += n + 8; // text pointer and timestamp
-                        int len = I32();
+                        int len = I32(); // a parameter's value has no text pointer, just its length
+                        if (len == -1) return null;
                         var b = Bytes(len);
                         return ti.Tds == 0x63 ? Encoding.Unicode.GetString(b) : ti.Tds == 0x23 ? Encoding.Latin1.GetString(b) : b;
                     }
