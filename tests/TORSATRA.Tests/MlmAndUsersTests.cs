@@ -75,6 +75,9 @@ namespace TORSATRA.Tests
             Assert.Contains("value=\"7.5%\"", edit);
             Assert.Contains("value=\"1403/01/01\"", edit);
             fields["MLMPlanId"] = plan.MLMPlanId.ToString();
+            fields["CommissionStr"] = "abc";
+            Assert.Contains("درصد پورسانت معتبر نیست", WebUtility.HtmlDecode(await (await Post(client, $"/MLMPlans/Edit/{plan.MLMPlanId}", fields)).Content.ReadAsStringAsync()));
+            Assert.Equal(0.075, _site.Db(db => db.MLMPlans.Single(p => p.MLMPlanId == plan.MLMPlanId)).Commission.Value, 9);
             fields["CommissionStr"] = "12";
             fields["ToDateJalali"] = "";
             await Post(client, $"/MLMPlans/Edit/{plan.MLMPlanId}", fields);
@@ -179,11 +182,13 @@ namespace TORSATRA.Tests
             Assert.Contains($"<td>{user.Name}</td>", await client.GetPageAsync("/UserInfo"));
 
             string Flags() => (string)_site.Sql("SELECT CONCAT(CAST(IsActive AS int), CAST(IsActiveCredit AS int), CAST(CanBuyB2B AS int)) FROM tblUserInfo WHERE UserInfoId = @p0", user.InfoId);
+            await client.GetAsync($"/UserInfo/Deactivate/{user.InfoId}");
+            Assert.Equal("100", Flags());
             foreach (var action in new[] { "Deactivate", "ActivateCredit", "ActivateB2B" })
-                await client.GetAsync($"/UserInfo/{action}/{user.InfoId}");
+                await client.PostFormAsync("/UserInfo", $"/UserInfo/{action}/{user.InfoId}", F());
             Assert.Equal("011", Flags());
             foreach (var action in new[] { "Activate", "DeactivateCredit", "DeactivateB2B" })
-                await client.GetAsync($"/UserInfo/{action}/{user.InfoId}");
+                await client.PostFormAsync("/UserInfo", $"/UserInfo/{action}/{user.InfoId}", F());
             Assert.Equal("100", Flags());
 
             async Task<string> Edit(string email, long phone, string password = "")

@@ -207,6 +207,10 @@ namespace TORSATRA.Controllers
             // Deletion is keyed only by the posted id; the confirmation page's load is not
             // repeated here.
             var databaseRunLogDetails = await _context.DatabaseRunLogDetailses.FindAsync(id);
+            if (databaseRunLogDetails == null)
+            {
+                return NotFound();
+            }
             _context.DatabaseRunLogDetailses.Remove(databaseRunLogDetails);
             await _context.SaveChangesAsync();
             return RedirectToAction(nameof(Index));

@@ -199,6 +199,10 @@ namespace TORSATRA.Controllers
         {
             // The posted id alone decides which log is removed.
             var databaseRunLog = await _context.DatabaseRunLogs.FindAsync(id);
+            if (databaseRunLog == null)
+            {
+                return NotFound();
+            }
             _context.DatabaseRunLogs.Remove(databaseRunLog);
             await _context.SaveChangesAsync();
             return RedirectToAction(nameof(Index));

@@ -104,12 +104,13 @@ namespace TORSATRA.Controllers
         public async Task<IActionResult> Create([Bind("MLMPlanId,LayerLevel,MinimumAmountSale,MinimumAmountSaleGift,TransactionTypeId,TransactionProductTypeId,Commission,FromDate,ToDate,ToUserId,ChildTreshhold,ChildTreshholdGift,ChildMinimumAmountOfSale")] MLMPlan mLMPlan,
             string FromDateJalali, string ToDateJalali, string CommissionStr)
         {
+            var commission = GetCommission(CommissionStr);
             if (ModelState.IsValid)
             {
                 // The posted Commission field is always replaced by the value parsed from
                 // CommissionStr, and the dates by the converted Persian-calendar strings, so the
                 // bound values of these fields never reach the database.
-                mLMPlan.Commission = GetCommission(CommissionStr);
+                mLMPlan.Commission = commission;
                 mLMPlan.FromDate = SharedLogic.ToMiladiDate(FromDateJalali);
                 mLMPlan.ToDate= SharedLogic.ToMiladiDate(ToDateJalali);
 
@@ -128,9 +129,9 @@ namespace TORSATRA.Controllers
             return View(mLMPlan);
         }
         /// <summary>
-        /// Turns the form's percent text into a fraction: "12.5%" becomes 0.125. Null input or text
-        /// that double.Parse rejects yields null, so the plan is saved with no commission rather
-        /// than failing the request.
+        /// Turns the form's percent text into a fraction: "12.5%" becomes 0.125. An empty box yields
+        /// null, so the plan is saved with no commission; other text that double.Parse rejects also
+        /// yields null and adds a model error, so the form is shown again.
         /// </summary>
         private double? GetCommission(string commissionStr)
         {
@@ -140,6 +141,8 @@ namespace TORSATRA.Controllers
             }
             catch (Exception)
             {
+                if (!string.IsNullOrWhiteSpace(commissionStr))
+                    ModelState.AddModelError(string.Empty, "درصد پورسانت معتبر نیست");
                 return null;
             }
         }
@@ -201,13 +204,14 @@ namespace TORSATRA.Controllers
                 return NotFound();
             }
 
+            var commission = GetCommission(CommissionStr);
             if (ModelState.IsValid)
             {
                 try
                 {
                     mLMPlan.FromDate = SharedLogic.ToMiladiDate(FromDateJalali);
                     mLMPlan.ToDate = SharedLogic.ToMiladiDate(ToDateJalali);
-                    mLMPlan.Commission = GetCommission(CommissionStr);
+                    mLMPlan.Commission = commission;
                     _context.Update(mLMPlan);
                     await _context.SaveChangesAsync();
                 }
@@ -258,6 +262,10 @@ namespace TORSATRA.Controllers
         public async Task<IActionResult> DeleteConfirmed(int id)
         {
             var mLMPlan = await _context.MLMPlans.FindAsync(id);
+            if (mLMPlan == null)
+            {
+                return NotFound();
+            }
             _context.MLMPlans.Remove(mLMPlan);
             await _context.SaveChangesAsync();
             return RedirectToAction(nameof(Index));

@@ -161,6 +161,10 @@ namespace TORSATRA.Controllers
             // FindAsync returns null for an unknown id, and that null is passed straight to
             // Remove.
             var routConfig = await _context.RoutConfigs.FindAsync(id);
+            if (routConfig == null)
+            {
+                return NotFound();
+            }
             _context.RoutConfigs.Remove(routConfig);
             await _context.SaveChangesAsync();
             return RedirectToAction(nameof(Index));

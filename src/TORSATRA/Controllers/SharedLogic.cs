@@ -170,9 +170,9 @@ namespace TORSATRA.Controllers
                 try { obj.Mobile = (long)dataTable.Rows[i]["Mobile"]; } catch { }
                 listofUserForMessage.Add(obj);
             }
-            // With no explicit ids and group -1, the recipient list becomes every id the stored
-            // procedure returned, so the loop below reaches all of them.
-            if (userIds == "" && ToStatisticGroupId == -1)
+            // With no explicit ids and any group (-1 or 1-6), the recipient list becomes every id
+            // the stored procedure returned, so the loop below reaches all of them.
+            if (userIds == "" && ToStatisticGroupId != 0)
                 userIds = string.Join(",", listofUserForMessage.Select(r => r.id));
             // The master message row is saved only once, when it has no id yet and saving is
             // wanted; its id then ties every per-user detail row and the final counts together.
@@ -198,9 +198,8 @@ namespace TORSATRA.Controllers
             var bodyTemplate = message.Body;
             foreach (var item in toUserids)
             {
-                // BlackListUserIds is matched as a substring of the whole list, so an id like "12"
-                // is skipped when the list holds "123" or "412", not only an exact "12".
-                if (!BlackListUserIds.Contains(item))
+                // BlackListUserIds is a comma-separated list, and only an exact id in it is skipped.
+                if (!BlackListUserIds.Split(',').Contains(item))
                 {
                     var userReciver = listofUserForMessage.SingleOrDefault(r => r.id == item);
                     if (userReciver != null)
@@ -437,7 +436,7 @@ namespace TORSATRA.Controllers
 
         public static string SendSMS(string receiver, string text, string SmsSender, string userName, string pass)
         {
-            var client = new RestClient("http://203.0.113.10/api/select");
+            var client = new RestClient("https://203.0.113.10/api/select");
             var request = new RestRequest(Method.POST);
             request.AddHeader("cache-control", "no-cache");
             request.AddHeader("Content-Type", "application/json");
@@ -613,11 +612,13 @@ namespace TORSATRA.Controllers
                 var data = new DataAccess().GetData("select * from tbltransactionProductType", null);
                 if (data != null && data.DataTableValue != null && data.DataTableValue.Rows.Count > 0)
                 {
-                    TransactionProductTypes = new Dictionary<int, string>();
+                    // Filled before it is shared, so a concurrent request never sees a partial list.
+                    var types = new Dictionary<int, string>();
                     for (int i = 0; i < data.DataTableValue.Rows.Count; i++)
                     {
-                        TransactionProductTypes[(int)data.DataTableValue.Rows[i][0]] = data.DataTableValue.Rows[i][1].ToString();
+                        types[(int)data.DataTableValue.Rows[i][0]] = data.DataTableValue.Rows[i][1].ToString();
                     }
+                    TransactionProductTypes = types;
                 }
             }
             try
@@ -639,11 +640,12 @@ namespace TORSATRA.Controllers
                 var data = new DataAccess().GetData("select * from tblTransactionType", null);
                 if (data != null && data.DataTableValue != null && data.DataTableValue.Rows.Count > 0)
                 {
-                    TransactionTypes = new Dictionary<int, string>();
+                    var types = new Dictionary<int, string>();
                     for (int i = 0; i < data.DataTableValue.Rows.Count; i++)
                     {
-                        TransactionTypes[(int)data.DataTableValue.Rows[i][0]] = data.DataTableValue.Rows[i][1].ToString();
+                        types[(int)data.DataTableValue.Rows[i][0]] = data.DataTableValue.Rows[i][1].ToString();
                     }
+                    TransactionTypes = types;
                 }
             }
             try

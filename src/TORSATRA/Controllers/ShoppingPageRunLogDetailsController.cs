@@ -183,6 +183,10 @@ namespace TORSATRA.Controllers
             // FindAsync returns null for an unknown id, and Remove is called on that result
             // without a check.
             var shoppingPageRunLogDetails = await _context.ShoppingPageRunLogDetailses.FindAsync(id);
+            if (shoppingPageRunLogDetails == null)
+            {
+                return NotFound();
+            }
             _context.ShoppingPageRunLogDetailses.Remove(shoppingPageRunLogDetails);
             await _context.SaveChangesAsync();
             return RedirectToAction(nameof(Index));

@@ -171,6 +171,10 @@ namespace TORSATRA.Controllers
         {
             // An unknown id yields null, and Remove is called with that result without a check.
             var shoppingPageRunLog = await _context.ShoppingPageRunLogs.FindAsync(id);
+            if (shoppingPageRunLog == null)
+            {
+                return NotFound();
+            }
             _context.ShoppingPageRunLogs.Remove(shoppingPageRunLog);
             await _context.SaveChangesAsync();
             return RedirectToAction(nameof(Index));

@@ -202,6 +202,10 @@ namespace TORSATRA.Controllers
                 return NotFound();
             }
             var transactionType = await _context.TransactionTypes.FindAsync(id);
+            if (transactionType == null)
+            {
+                return NotFound();
+            }
             _context.TransactionTypes.Remove(transactionType);
             await _context.SaveChangesAsync();
             return RedirectToAction(nameof(Index));

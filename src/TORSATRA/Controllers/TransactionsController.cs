@@ -676,14 +676,14 @@ namespace TORSATRA.Controllers
                 // kept.
                 var vv = b.GetData($"sp_getWFRIDFromPhone @phone",
                     new[] { new SqlParameter("@phone", phone) });
-                // Only the first row is checked for NULL. A NULL in a later row would make the
-                // cast inside the loop throw.
-                if (vv.DataTableValue != null && vv.DataTableValue.Rows.Count > 0 && !vv.DataTableValue.Rows[0].IsNull(0))
+                // A NULL run id is skipped in any row; with no run id left the list is empty.
+                if (vv.DataTableValue != null && vv.DataTableValue.Rows.Count > 0)
                 {
                     List<long> ids = new List<long>();
                     for (int i = 0; i < vv.DataTableValue.Rows.Count; i++)
                     {
-                        ids.Add((long)vv.DataTableValue.Rows[i][0]);
+                        if (!vv.DataTableValue.Rows[i].IsNull(0))
+                            ids.Add((long)vv.DataTableValue.Rows[i][0]);
                     }
                     wfrds = wfrds.Where(r => ids.Contains(r.WorkFlowRunLogId))
                         .Include(r => r.WorkFlowRunLogDetailses);

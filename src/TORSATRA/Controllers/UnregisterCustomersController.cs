@@ -422,6 +422,10 @@ namespace TORSATRA.Controllers
         public async Task<IActionResult> DeleteConfirmed(int id)
         {
             var unregisterCustomer = await _context.UnregisterCustomers.FindAsync(id);
+            if (unregisterCustomer == null)
+            {
+                return NotFound();
+            }
             _context.UnregisterCustomers.Remove(unregisterCustomer);
             await _context.SaveChangesAsync();
             return RedirectToAction(nameof(Index));

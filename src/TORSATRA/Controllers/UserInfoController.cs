@@ -144,6 +144,8 @@ namespace TORSATRA.Controllers
 
             return View(l);
         }
+        [HttpPost]
+        [AutoValidateAntiforgeryToken]
         public IActionResult Deactivate(int id)
         {
             DataAccess da = new DataAccess();
@@ -209,6 +211,8 @@ namespace TORSATRA.Controllers
             return sBuilder.ToString();
         }
 
+        [HttpPost]
+        [AutoValidateAntiforgeryToken]
         public IActionResult ActivateCredit(int id)
         {
             DataAccess da = new DataAccess();
@@ -216,6 +220,8 @@ namespace TORSATRA.Controllers
                 new SqlParameter[] { new SqlParameter("uii", id) }, CommandType.Text);
             return RedirectToAction(nameof(Index));
         }
+        [HttpPost]
+        [AutoValidateAntiforgeryToken]
         public IActionResult DeactivateCredit(int id)
         {
             DataAccess da = new DataAccess();
@@ -224,6 +230,8 @@ namespace TORSATRA.Controllers
             return RedirectToAction(nameof(Index));
         }
 
+        [HttpPost]
+        [AutoValidateAntiforgeryToken]
         public IActionResult ActivateB2B(int id)
         {
             DataAccess da = new DataAccess();
@@ -232,6 +240,8 @@ namespace TORSATRA.Controllers
             return RedirectToAction(nameof(Index));
         }
 
+        [HttpPost]
+        [AutoValidateAntiforgeryToken]
         public IActionResult Activate(int id)
         {
             DataAccess da = new DataAccess();
@@ -240,6 +250,8 @@ namespace TORSATRA.Controllers
             return RedirectToAction(nameof(Index));
         }
 
+        [HttpPost]
+        [AutoValidateAntiforgeryToken]
         public IActionResult DeactivateB2B(int id)
         {
             DataAccess da = new DataAccess();

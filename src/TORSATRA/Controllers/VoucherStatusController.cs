@@ -131,6 +131,9 @@ namespace TORSATRA.Controllers {
         public async Task<IActionResult> DeleteConfirmed(int id) {
             // Looks the row up by primary key and removes it in a single save.
             var voucherStatus = await _context.VoucherStatuses.FindAsync(id);
+            if (voucherStatus == null) {
+                return NotFound();
+            }
             _context.VoucherStatuses.Remove(voucherStatus);
             await _context.SaveChangesAsync();
             return RedirectToAction(nameof(Index));

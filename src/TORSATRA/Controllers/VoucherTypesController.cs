@@ -141,6 +141,9 @@ namespace TORSATRA.Controllers {
         public async Task<IActionResult> DeleteConfirmed(int id) {
             // Removes only the voucher type row, by primary key.
             var voucherType = await _context.VoucherTypes.FindAsync(id);
+            if (voucherType == null) {
+                return NotFound();
+            }
             _context.VoucherTypes.Remove(voucherType);
             await _context.SaveChangesAsync();
             return RedirectToAction(nameof(Index));

@@ -169,6 +169,9 @@ namespace TORSATRA.Controllers {
         public async Task<IActionResult> DeleteConfirmed(long id) {
             // Looks the row up by its long primary key and removes it in a single save.
             var walletRequestCredit = await _context.WalletRequestCredits.FindAsync(id);
+            if (walletRequestCredit == null) {
+                return NotFound();
+            }
             _context.WalletRequestCredits.Remove(walletRequestCredit);
             await _context.SaveChangesAsync();
             return RedirectToAction(nameof(Index));

@@ -149,6 +149,10 @@ namespace TORSATRA.Controllers
             // Types with ids 7 and 8 decide how method input samples are parsed, so removing or
             // reusing them changes how future methods store their parameters.
             var webServiceMethodType = await _context.WebServiceMethodTypes.FindAsync(id);
+            if (webServiceMethodType == null)
+            {
+                return NotFound();
+            }
             _context.WebServiceMethodTypes.Remove(webServiceMethodType);
             await _context.SaveChangesAsync();
             return RedirectToAction(nameof(Index));

@@ -252,6 +252,10 @@ namespace TORSATRA.Controllers
         {
             // A missing id gives FindAsync null, and Remove is then called with that null.
             var webServiceMethod = await _context.WebServiceMethods.FindAsync(id);
+            if (webServiceMethod == null)
+            {
+                return NotFound();
+            }
             _context.WebServiceMethods.Remove(webServiceMethod);
             await _context.SaveChangesAsync();
             return RedirectToAction(nameof(Index));

@@ -33,6 +33,10 @@ namespace TORSATRA.Controllers
                 // A non-zero CommandId takes precedence, and WebServiceMethodId is then ignored.
                 // Only when CommandId is 0 are the web-service parameters loaded instead.
                 var command = _context.Commands.Include(m=>m.CommandParameters).SingleOrDefault(r => r.CommandId == CommandId);
+                if (command == null)
+                {
+                    return NotFound();
+                }
                 result.secondType = "database";
                 // Only input parameters are offered, newest id first. The form posts their values
                 // back in this same order, with a matching ids array.
@@ -54,6 +58,10 @@ namespace TORSATRA.Controllers
             else
             {
                 var webserivePara = _context.WebServiceMethods.Include(m => m.WebServiceParams).SingleOrDefault(r => r.WebServiceMethodId == WebServiceMethodId);
+                if (webserivePara == null)
+                {
+                    return NotFound();
+                }
                 result.secondType = "webservice";
                 // This mirrors the command branch, but it is keyed by WebServiceParamId and the
                 // collection is tagged "webservice".
@@ -384,6 +392,10 @@ namespace TORSATRA.Controllers
         {
             // FindAsync returns null when no step has this id.
             var workFlowDetails = await _context.WorkFlowDetailses.FindAsync(id);
+            if (workFlowDetails == null)
+            {
+                return NotFound();
+            }
             // Removing the step does not call the order procedure, so the remaining steps keep
             // their current order values.
             _context.WorkFlowDetailses.Remove(workFlowDetails);

@@ -172,6 +172,10 @@ namespace TORSATRA.Controllers
         public async Task<IActionResult> DeleteConfirmed(long id)
         {
             var workFlowDetailsRunCondition = await _context.WorkFlowDetailsRunConditions.FindAsync(id);
+            if (workFlowDetailsRunCondition == null)
+            {
+                return NotFound();
+            }
             _context.WorkFlowDetailsRunConditions.Remove(workFlowDetailsRunCondition);
             await _context.SaveChangesAsync();
             return RedirectToAction(nameof(Index));

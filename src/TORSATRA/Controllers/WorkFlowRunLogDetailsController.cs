@@ -189,6 +189,10 @@ namespace TORSATRA.Controllers
             // A second post for an id that is already deleted makes FindAsync return null, and
             // there is no null check before Remove.
             var workFlowRunLogDetails = await _context.WorkFlowRunLogDetailses.FindAsync(id);
+            if (workFlowRunLogDetails == null)
+            {
+                return NotFound();
+            }
             _context.WorkFlowRunLogDetailses.Remove(workFlowRunLogDetails);
             await _context.SaveChangesAsync();
             return RedirectToAction(nameof(Index));

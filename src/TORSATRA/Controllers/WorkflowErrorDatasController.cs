@@ -159,6 +159,10 @@ namespace TORSATRA.Controllers
         public async Task<IActionResult> DeleteConfirmed(int id)
         {
             var workflowErrorData = await _context.WorkflowErrorDatas.FindAsync(id);
+            if (workflowErrorData == null)
+            {
+                return NotFound();
+            }
             _context.WorkflowErrorDatas.Remove(workflowErrorData);
             await _context.SaveChangesAsync();
             return RedirectToAction(nameof(Index));

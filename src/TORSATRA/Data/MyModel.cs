@@ -519,8 +519,8 @@ namespace TORSATRA.Data
         }
 
         /// <summary>
-        /// Returns nothing, so callers cannot tell whether the command ran or how many rows it
-        /// touched.
+        /// Returns nothing, so callers cannot tell how many rows it touched; a failing command
+        /// throws its SqlException.
         /// </summary>
         public void ProccessNoneQuery(string query, SqlParameter[] parameters, System.Data.CommandType ct)
         {
@@ -551,6 +551,7 @@ namespace TORSATRA.Data
             }
             catch (Microsoft.Data.SqlClient.SqlException)
             {
+                throw;
             }
             finally
             {
@@ -587,7 +588,7 @@ namespace TORSATRA.Data
             CmdScalar.CommandType = ct;
             CmdScalar.Connection = Conn;
             Microsoft.Data.SqlClient.SqlDataAdapter sda = new Microsoft.Data.SqlClient.SqlDataAdapter(CmdScalar);
-            // This stays null when Open throws, so the method then returns null.
+            // This is null whenever the command fails, so the method then returns null.
             DataSet dataset = null;
             try
             {
@@ -597,6 +598,7 @@ namespace TORSATRA.Data
             }
             catch (Microsoft.Data.SqlClient.SqlException)
             {
+                dataset = null;
             }
             finally
             {
@@ -623,8 +625,8 @@ namespace TORSATRA.Data
             cmdScalar.CommandType = ct;
             cmdScalar.Connection = Conn;
             Microsoft.Data.SqlClient.SqlDataAdapter sda = new Microsoft.Data.SqlClient.SqlDataAdapter(cmdScalar);
-            // This stays null when Open throws. Callers must handle both a null table and an empty
-            // one.
+            // This is null whenever the command fails, so callers can tell a failure from a query
+            // that found no rows.
             DataTable dataTable = null;
             try
             {
@@ -634,6 +636,7 @@ namespace TORSATRA.Data
             }
             catch (Microsoft.Data.SqlClient.SqlException)
             {
+                dataTable = null;
             }
             finally
             {

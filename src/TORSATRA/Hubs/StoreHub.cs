@@ -87,6 +87,7 @@ namespace TORSATRA.Hubs
 	        }
 	        catch (Exception)
 	        {
+	            throw;
 	        }
 
 

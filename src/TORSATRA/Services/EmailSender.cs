@@ -50,6 +50,7 @@ namespace TORSATRA.Services
 			{
                 using (SmtpClient client = new SmtpClient(_host, _port))
                 {
+                    client.Credentials = new System.Net.NetworkCredential(_from, _pass);
                     MailMessage mailMessage = new MailMessage();
                     mailMessage.From = new MailAddress(_from, _alias);
                     mailMessage.BodyEncoding = System.Text.Encoding.UTF8;
@@ -61,8 +62,6 @@ namespace TORSATRA.Services
                     mailMessage.Headers.Add("Disposition-Notification-To", _adminEmail);
 
                     client.Send(mailMessage);
-
-                    var task4 = client.SendMailAsync(mailMessage);
                 }
 
             }

@@ -14,6 +14,7 @@ namespace TORSATRA.Services
         public List<DateTime> IdsTime { get; set; } = new List<DateTime>();
         public bool IsMoreThanOneTime(string uniqueId)
         {
+            removeOlderThan2Min();
             if (Ids.Contains(uniqueId))
             {
                 return true;
@@ -21,7 +22,6 @@ namespace TORSATRA.Services
 
             Ids.Add(uniqueId);
             IdsTime.Add(DateTime.Now);
-            removeOlderThan2Min();
             return false;
         }
 
