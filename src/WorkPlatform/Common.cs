@@ -30,7 +30,7 @@ namespace WorkPlatform
         }
         static Stream GetResourceStream(string name)
         {
-            return File.Open(name, FileMode.Open);
+            return File.OpenRead(name);
         }
 
         public static List<Company> CompanyList()

@@ -145,9 +145,8 @@ namespace WorkPlatform
                 XmlSerializer xmlForWrite = new XmlSerializer(typeof(ProjectInfo));
                 // The list entry only supplies year, code and type. The full record, including
                 // description and adjustment fields, comes from the project's own file.
-                StreamReader reader = new StreamReader(FormWorkSpace.projFileName(project.projyear,project.projcode,projectType));
-                project = (ProjectInfo)xmlForWrite.Deserialize(reader);
-                reader.Close();
+                using (StreamReader reader = new StreamReader(FormWorkSpace.projFileName(project.projyear,project.projcode,projectType)))
+                    project = (ProjectInfo)xmlForWrite.Deserialize(reader);
 
                 ExportProjectItem exportProject = new ExportProjectItem();
 
@@ -264,10 +263,11 @@ namespace WorkPlatform
         private void backgroundWorker1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // After the message, OK closes the modal dialog opened in Start, which lets Start
-            // return.
-            if (e.Result != null)
+            // return. An error the worker did not catch is shown the same way.
+            object result = e.Error != null ? e.Error.Message : e.Result;
+            if (result != null)
             {
-                MessageBox.Show(this, e.Result as string, "提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                MessageBox.Show(this, result as string, "提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 this.DialogResult = DialogResult.OK;
             }
         }

@@ -40,7 +40,8 @@ namespace WorkPlatform
                 ProcessStartInfo startInfo = new ProcessStartInfo();
                 startInfo.FileName = Application.ExecutablePath;
                 startInfo.Verb = "runas";
-                Process.Start(startInfo);
+                // Declining the elevation prompt throws; the program then just exits.
+                try { Process.Start(startInfo); } catch (System.ComponentModel.Win32Exception) { }
                 Application.Exit();
             }
         }

@@ -44,7 +44,7 @@ namespace WorkPlatform
                     FileStream fs = null;
                     try
                     {
-                        fs = file.Open(FileMode.Open, FileAccess.ReadWrite);
+                        fs = file.OpenRead();
                     }
                     catch
                     {
@@ -87,7 +87,7 @@ namespace WorkPlatform
                     FileStream fs = null;
                     try
                     {
-                        fs = file.Open(FileMode.Open, FileAccess.ReadWrite);
+                        fs = file.OpenRead();
                     }
                     catch{
                         throw new Exception(s + " 不存在。");

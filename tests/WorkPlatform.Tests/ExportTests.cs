@@ -30,13 +30,15 @@ namespace WorkPlatform.Tests
                 Fill(edit, "adjusttype", "1", "adjustdate", "2024-06-01", "appropin", "财预〔2024〕12号"));
             CreateProject(main, "第二中学操场", edit => Click(ViewOf(edit), "buttonAddAttachment"), OnOpenFile(source));
             string outDir = OutDir();
-            Drive(() => Click(main, "buttonExport"),
-                OnFolder(outDir),
-                OnMessage(m => Assert.Equal("成功导出到文件" + outDir + @"\2024年JYJ基本建设项目包.Zip", m)));
+            AttachmentBase a = ReadData("2024", "20240002").AttachmentInfo[0];
+            // Another program has the attachment open for reading.
+            using (File.OpenRead(Application.StartupPath + @"\" + a.fileurl))
+                Drive(() => Click(main, "buttonExport"),
+                    OnFolder(outDir),
+                    OnMessage(m => Assert.Equal("成功导出到文件" + outDir + @"\2024年JYJ基本建设项目包.Zip", m)));
 
             using (ZipFile zip = new ZipFile(Path.Combine(outDir, "2024年JYJ基本建设项目包.Zip")))
             {
-                AttachmentBase a = ReadData("2024", "20240002").AttachmentInfo[0];
                 string entry = "Attachment/" + a.guid + "/说明.txt";
                 Assert.Equal(new[] { "ProjectData.Xml", entry }, zip.Cast<ZipEntry>().Select(e => e.Name));
                 Assert.Equal("附件内容", new StreamReader(zip.GetInputStream(zip.GetEntry(entry))).ReadToEnd());
@@ -59,11 +61,16 @@ namespace WorkPlatform.Tests
         }
 
         [Fact]
-        public void Export_refuses_a_year_without_projects()
+        public void Export_refuses_a_year_without_projects_and_reports_a_missing_project_file()
         {
             if (Host.InParent(this)) return;
             FormWorkSpace main = OpenMain();
             Drive(() => Click(main, "buttonExport"), OnMessage(m => Assert.Equal("2024年度没有基本建设项目。", m)));
+
+            // The worker's error is shown and the export dialog closes.
+            CreateProject(main, "第一中学教学楼");
+            File.Delete(FormWorkSpace.projFileName("2024", "20240001", ProjType));
+            Drive(() => Click(main, "buttonExport"), OnFolder(OutDir()), OnMessage(m => Assert.Contains("20240001.xml", m)));
         }
     }
 }

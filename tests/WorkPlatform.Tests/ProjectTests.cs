@@ -128,6 +128,10 @@ namespace WorkPlatform.Tests
                 {
                     Assert.Equal("100", Input(edit, "projtotamt").Value);
                     Assert.Equal("102", Input(edit, "amtclass").Value);
+                    // Opening 预算分类's list keeps the chosen class.
+                    typeof(WDropDown).GetMethod("OnDropDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                        .Invoke(Input(edit, "amtclass"), new object[] { EventArgs.Empty });
+                    Assert.Equal("102", Input(edit, "amtclass").Value);
                     Fill(edit, "projtotamt", "150", "adjusttype", "1", "adjustdate", "2024-06-01", "appropin", "财预〔2024〕12号");
                     Click(edit, "buttonSave");
                 }),

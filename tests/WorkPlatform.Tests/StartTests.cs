@@ -21,6 +21,8 @@ namespace WorkPlatform.Tests
         {
             if (Host.InParent(this)) return;
             Assert.False(File.Exists(FormWorkSpace.configFileName()));
+            // Another program has the company list open for reading.
+            FileStream reader = File.OpenRead(Path.Combine(Application.StartupPath, "SystemData", "CompanyList.xml"));
             RunProgram(
                 On<FormWelcome>(w =>
                 {
@@ -34,6 +36,7 @@ namespace WorkPlatform.Tests
                     Assert.Equal("单位：市卫生健康委员会", Field<System.Windows.Forms.Label>(main, "labelCompany").Text);
                     main.Close();
                 }));
+            reader.Close();
 
             UserConfig config = (UserConfig)Common.UserDataDeserializeByPath(FormWorkSpace.configFileName(), typeof(UserConfig));
             Assert.Equal("WJW", config.Company.indyalias);

@@ -158,11 +158,14 @@ namespace WorkPlatform.Controls
 
             if (!isLoaded)
             {
+                object selected = Value;
                 Items.Clear();
                 foreach (var item in list)
                 {
                     Items.Add(item);
                 }
+                // The refilled list keeps the chosen item selected.
+                SelectedIndex = list.FindIndex(a => a.Key.Equals(selected));
             }
 
             isLoaded = list.Count > 0;

@@ -316,7 +316,9 @@ namespace WorkPlatform.Controls
                     return -1;
                 else
                 {
-                    return Decimal.Parse(this.Text);
+                    // Text that is not a number counts as no number, as an empty box does.
+                    decimal num;
+                    return Decimal.TryParse(this.Text, out num) ? num : -1;
                 }
             }
         }
