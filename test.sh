@@ -18,7 +18,8 @@ if ! dotnet build Enterprise.sln -nologo -v q; then
 fi
 
 rm -rf TestResults
-xvfb-run -a -s "-screen 0 1280x1024x24" dotnet test Enterprise.sln --no-build -nologo \
+# -noreset: each WorkPlatform test's child is the only X client, and a server reset between children can refuse the next.
+xvfb-run -a -s "-screen 0 1280x1024x24 -noreset" dotnet test Enterprise.sln --no-build -nologo \
     --logger "trx" --results-directory TestResults
 rc=$?
 
