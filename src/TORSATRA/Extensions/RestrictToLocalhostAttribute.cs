@@ -21,7 +21,7 @@ namespace TORSATRA.Extensions
             {
                 // Whole addresses are compared, so 172.17.0.12 is not taken for 172.17.0.1 nor a
                 // path or query holding an address for the host.
-                string host = new System.Uri(TORSATRA.Controllers.LoggerHandlerMethod.Url(context.HttpContext.Request)).Host;
+                string host = context.HttpContext.Request.Host.Host;
                 string remote = (remoteIp.IsIPv4MappedToIPv6 ? remoteIp.MapToIPv4() : remoteIp).ToString();
                 if ((host != "172.17.0.12" && host != "172.17.0.1")
                     || (remote != "127.0.0.1" && remote != "172.17.0.1"))

@@ -276,9 +276,7 @@ namespace WorkPlatform.Controls
                 }
                 return;
             }
-            if (_columnTreeView != null)
-            { _columnTreeView.Dispose(); }
-            _columnTreeView = new TreeView();
+            ColumnTreeView = new TreeView();
             _columnList.Clear();
             _columnDeep = 1;
             for (int i = 0; i < Columns.Count; i++)
