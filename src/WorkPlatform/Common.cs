@@ -49,10 +49,10 @@ namespace WorkPlatform
             string fileName = SystemData + "\\Enum\\" + name + ".xml";
             if (File.Exists(fileName))
             {
-                XmlSerializer XmlSerializerLabel = new XmlSerializer(typeof(List<DictionaryItem>));
+                XmlSerializer XmlSerializerDictionary = new XmlSerializer(typeof(List<DictionaryItem>));
                 {
                     Stream stream = GetResourceStream(fileName);
-                    var list = (List<DictionaryItem>)XmlSerializerLabel.Deserialize(stream);
+                    var list = (List<DictionaryItem>)XmlSerializerDictionary.Deserialize(stream);
                     stream.Close();
                     return list;
                 }
@@ -73,7 +73,6 @@ namespace WorkPlatform
         public static void UserDataSerialize(object obj, string fullName)
         {
             XmlSerializer s = new XmlSerializer(obj.GetType());
-            StringBuilder sb = new StringBuilder();
             StreamWriter w = new StreamWriter(fullName, false);
             s.Serialize(w, obj);
             w.Close();

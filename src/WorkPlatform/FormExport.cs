@@ -103,8 +103,8 @@ namespace WorkPlatform
             ExportProject allProjects = new ExportProject();
             allProjects.Type = projectType;
             allProjects.List = new List<ExportProjectItem>();
-            ExportAttachmentInfo info1 = new ExportAttachmentInfo();
-            info1.Attachment = new List<AttachmentBase>();
+            ExportAttachmentInfo allAttachments = new ExportAttachmentInfo();
+            allAttachments.Attachment = new List<AttachmentBase>();
 
             //需要压缩的文件路径,需要系列化
             string parentPath = Application.StartupPath 
@@ -142,11 +142,11 @@ namespace WorkPlatform
                 project = projects[i];
 
                 //读取每个项目元数据
-                XmlSerializer xmlForWrite = new XmlSerializer(typeof(ProjectInfo));
+                XmlSerializer xmlForRead = new XmlSerializer(typeof(ProjectInfo));
                 // The list entry only supplies year, code and type. The full record, including
                 // description and adjustment fields, comes from the project's own file.
                 using (StreamReader reader = new StreamReader(FormWorkSpace.projFileName(project.projyear,project.projcode,projectType)))
-                    project = (ProjectInfo)xmlForWrite.Deserialize(reader);
+                    project = (ProjectInfo)xmlForRead.Deserialize(reader);
 
                 ExportProjectItem exportProject = new ExportProjectItem();
 
@@ -185,11 +185,11 @@ namespace WorkPlatform
                 exportProject.UseFundsInfo = new ExportUseFundsInfo(){UseFunds = m_Data.UseFunds};
 
                 //导出项目附件信息
-                ExportAttachmentInfo info2 = new ExportAttachmentInfo();
-                info2.Attachment = m_Data.AttachmentInfo;
-                exportProject.AttachmentInfo = info2;
+                ExportAttachmentInfo projectAttachments = new ExportAttachmentInfo();
+                projectAttachments.Attachment = m_Data.AttachmentInfo;
+                exportProject.AttachmentInfo = projectAttachments;
 
-                foreach (AttachmentBase a in info2.Attachment)
+                foreach (AttachmentBase a in projectAttachments.Attachment)
                 {
                     // The first nine characters of fileurl are cut off. The rest is treated as a
                     // path relative to the data folder, both for locating the file and as the
@@ -213,9 +213,9 @@ namespace WorkPlatform
                     // package-wide list both carry the shortened path.
                     a.fileurl = objFullName;
                     //导出信息也要去除重复,附件信息内去重
-                    if (info1.Attachment.Find(ai => { return ai.fileurl == objFullName; }) == null)
+                    if (allAttachments.Attachment.Find(ai => { return ai.fileurl == objFullName; }) == null)
                     {
-                        info1.Attachment.Add(a);
+                        allAttachments.Attachment.Add(a);
                     }
                 }
 
@@ -223,7 +223,7 @@ namespace WorkPlatform
             }
 
             //把新对象序列化到XML
-            allProjects.AttachmentInfo = info1;
+            allProjects.AttachmentInfo = allAttachments;
             // This fills the file already queued first in CompressFileList, so it is packed with
             // the attachments.
             Common.UserDataSerialize(allProjects, projDataPath);

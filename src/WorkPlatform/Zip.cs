@@ -24,7 +24,7 @@ namespace WorkPlatform
             }
         }
 
-        public static void DoZip(string SourceDir, string GzipFileName, int CompressionLevel, int SleepTimer)
+        public static void DoZip(string SourceDir, string ZipFileName, int CompressionLevel, int SleepTimer)
         {
             List<string> sFileList = new List<string>();
 
@@ -33,10 +33,10 @@ namespace WorkPlatform
 
             int rootDirLen = sDir.FullName.Length + 1;
 
-            ZipOutputStream gzipOut = new ZipOutputStream(File.Create(GzipFileName));
+            ZipOutputStream zipOut = new ZipOutputStream(File.Create(ZipFileName));
             try
             {
-                gzipOut.SetLevel(CompressionLevel);
+                zipOut.SetLevel(CompressionLevel);
 
                 foreach (string sfile in sFileList)
                 {
@@ -56,9 +56,9 @@ namespace WorkPlatform
                     string fileName = file.FullName.Substring(rootDirLen);
                     ZipEntry entry = new ZipEntry(fileName);
                     entry.DateTime = file.CreationTime > file.LastWriteTime ? file.LastWriteTime : file.CreationTime;
-                    gzipOut.PutNextEntry(entry);
+                    zipOut.PutNextEntry(entry);
 
-                    gzipOut.Write(bytes, 0, bytes.Length);
+                    zipOut.Write(bytes, 0, bytes.Length);
                     fs.Close();
 
                     if (SleepTimer > 10)
@@ -69,17 +69,17 @@ namespace WorkPlatform
             }
             finally
             {
-                gzipOut.Finish();
-                gzipOut.Close();
+                zipOut.Finish();
+                zipOut.Close();
             }
         }
 
-        public static void DoZip(string[] Sources,int rootDirLen, string GzipFileName, int CompressionLevel, int SleepTimer)
+        public static void DoZip(string[] Sources,int rootDirLen, string ZipFileName, int CompressionLevel, int SleepTimer)
         {
-            ZipOutputStream gzipOut = new ZipOutputStream(File.Create(GzipFileName));
+            ZipOutputStream zipOut = new ZipOutputStream(File.Create(ZipFileName));
             try
             {
-                gzipOut.SetLevel(CompressionLevel);
+                zipOut.SetLevel(CompressionLevel);
 
                 foreach (string s in Sources)
                 {
@@ -97,9 +97,9 @@ namespace WorkPlatform
                     string fileName = file.FullName.Substring(rootDirLen);
                     ZipEntry entry = new ZipEntry(fileName);
                     entry.DateTime = file.CreationTime > file.LastWriteTime ? file.LastWriteTime : file.CreationTime;
-                    gzipOut.PutNextEntry(entry);
+                    zipOut.PutNextEntry(entry);
 
-                    gzipOut.Write(bytes, 0, bytes.Length);
+                    zipOut.Write(bytes, 0, bytes.Length);
                     fs.Close();
 
                     if (SleepTimer > 10)
@@ -110,14 +110,14 @@ namespace WorkPlatform
             }
             finally
             {
-                gzipOut.Finish();
-                gzipOut.Close();
+                zipOut.Finish();
+                zipOut.Close();
             }
         }
 
-        public static void UnZip(string GzipFile, string dPath)
+        public static void UnZip(string ZipFileName, string dPath)
         {
-            ZipInputStream s = new ZipInputStream(File.OpenRead(GzipFile));
+            ZipInputStream s = new ZipInputStream(File.OpenRead(ZipFileName));
             string RootDir = Path.GetDirectoryName(dPath + "\\") + "\\";
             if (!Directory.Exists(RootDir))
                 Directory.CreateDirectory(RootDir);

@@ -86,18 +86,18 @@ namespace WorkPlatform.Controls
                     isLoaded = list.Count > 0;
                 }
 
-                bool b = false;
+                bool found = false;
 
                 foreach (DictionaryItem item in Items)
                 {
                     if (item.Key.Equals(value))
                     {
                         SelectedItem = item;
-                        b = true;
+                        found = true;
                         break;
                     }
                 }
-                if (!b)
+                if (!found)
                 {
                     SelectedItem = null;
                 }

@@ -496,8 +496,7 @@ namespace WorkPlatform.Controls
             if (this.Text != "")
             {
                 decimal val = 0.0M;
-                bool jj = Decimal.TryParse(Text, out val);
-                if (!jj)
+                if (!Decimal.TryParse(Text, out val))
                 {
                     this.Text = "";
                     return;
