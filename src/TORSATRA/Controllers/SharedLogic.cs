@@ -158,17 +158,17 @@ namespace TORSATRA.Controllers
             var listofUserForMessage = new List<UserForMessage>();
             for (int i = 0; i < dataTable.Rows.Count; i++)
             {
-                var obj = new UserForMessage();
+                var user = new UserForMessage();
                 // Each column read is wrapped on its own so a missing column or a null value
                 // leaves that field at its default instead of dropping the user.
-                try { obj.Email = dataTable.Rows[i]["Email"].ToString(); } catch { }
-                try { obj.id = dataTable.Rows[i]["id"].ToString(); } catch { }
-                try { obj.fullName = dataTable.Rows[i]["UserName"].ToString(); } catch { }
-                try { obj.FirebaseToken = dataTable.Rows[i]["FirebaseToken"].ToString(); } catch { }
+                try { user.Email = dataTable.Rows[i]["Email"].ToString(); } catch { }
+                try { user.id = dataTable.Rows[i]["id"].ToString(); } catch { }
+                try { user.fullName = dataTable.Rows[i]["UserName"].ToString(); } catch { }
+                try { user.FirebaseToken = dataTable.Rows[i]["FirebaseToken"].ToString(); } catch { }
                 // Mobile must come back as a bigint; any other type or a DB null leaves it 0,
                 // which the SMS branch treats as having no mobile.
-                try { obj.Mobile = (long)dataTable.Rows[i]["Mobile"]; } catch { }
-                listofUserForMessage.Add(obj);
+                try { user.Mobile = (long)dataTable.Rows[i]["Mobile"]; } catch { }
+                listofUserForMessage.Add(user);
             }
             // With no explicit ids and any group (-1 or 1-6), the recipient list becomes every id
             // the stored procedure returned, so the loop below reaches all of them.
@@ -306,8 +306,7 @@ namespace TORSATRA.Controllers
         {
             var dataAccess = new DataAccess();
             var dataTable = dataAccess.ProccessSelectQuery("sp_getTelegramBotAndChannel", null, System.Data.CommandType.StoredProcedure);
-            string ret = dataTable.Rows[0]["TelegramBot"].ToString() + "@@@" + dataTable.Rows[0]["TelegramChannel"].ToString();
-            return ret;
+            return dataTable.Rows[0]["TelegramBot"].ToString() + "@@@" + dataTable.Rows[0]["TelegramChannel"].ToString();
         }
 
 
@@ -338,13 +337,9 @@ namespace TORSATRA.Controllers
 
         private static string GetToUserIds(string userIds, int ToStatisticGroupId, List<UserForMessage> users)
         {
-            // Any non-zero group, including -1, takes its ids from the users already loaded; the
-            // DataAccess instance here is not used.
+            // Any non-zero group, including -1, takes its ids from the users already loaded.
             if (ToStatisticGroupId != 0)
             {
-
-                var dataAccess = new DataAccess();
-
                 userIds = string.Join(",", users.Select(r => r.id));
             }
             return userIds;

@@ -445,8 +445,6 @@ namespace TORSATRA.Data
         public static string ConnectionString { get; set; }
         public DataAccess()
         {
-            DataTable TB = new DataTable();
-
             Conn = new Microsoft.Data.SqlClient.SqlConnection(ConnectionString);
         }
         /// <summary>
@@ -455,9 +453,7 @@ namespace TORSATRA.Data
         /// </summary>
         public ResultOfDatabase GetData(string query, SqlParameter[] parameters)
         {
-            ResultOfDatabase result = new ResultOfDatabase();
-            result = ProccessSqlValue(query, parameters, System.Data.CommandType.Text);
-            return result;
+            return ProccessSqlValue(query, parameters, System.Data.CommandType.Text);
         }
 
         /// <summary>
