@@ -275,12 +275,12 @@ namespace TORSATRA.Controllers
             {
             }
             List<KeyValuePair<string, string>> users = new List<KeyValuePair<string, string>>();
-            var vv=dataccess.GetData("select Id,UserName from [dbo].[AspNetUsers]", null);
-            for (int i = 0; i < vv.DataTableValue.Rows.Count; i++)
+            var usersData=dataccess.GetData("select Id,UserName from [dbo].[AspNetUsers]", null);
+            for (int i = 0; i < usersData.DataTableValue.Rows.Count; i++)
             {
                 // The pair is stored as (UserName, Id). The key becomes the display text and the
                 // value becomes the option value, so userid is compared against the Id.
-                users.Add(new KeyValuePair<string, string>(vv.DataTableValue.Rows[i][1].ToString(), vv.DataTableValue.Rows[i][0].ToString()));
+                users.Add(new KeyValuePair<string, string>(usersData.DataTableValue.Rows[i][1].ToString(), usersData.DataTableValue.Rows[i][0].ToString()));
             }
             ViewBag.Users= users.Select(a => new Microsoft.AspNetCore.Mvc.Rendering.SelectListItem()  { Text = a.Key, Value = a.Value.ToString(),Selected= userid==a.Value });
 
@@ -349,81 +349,81 @@ namespace TORSATRA.Controllers
             // procedure's parameter order.
             var result = dataccess.GetData($"sp_getUserLogger { string.Join(",",para.Select(r=>"@"+r.ParameterName))}", para.ToArray());
 
-            List<Logger> tTransactions = new List<Logger>();
+            List<Logger> loggers = new List<Logger>();
             for (int i = 0; i < result.DataTableValue.Rows.Count; i++)
             {
-                Logger tTransaction = new Logger();
+                Logger logger = new Logger();
                 // As in Index, a NULL or missing column leaves that field at its default.
                 try
                 {
-                    tTransaction.LoggerId = (long)result.DataTableValue.Rows[i]["LoggerId"];
+                    logger.LoggerId = (long)result.DataTableValue.Rows[i]["LoggerId"];
                 }
                 catch { }
                 try
                 {
-                    tTransaction.Browser = result.DataTableValue.Rows[i]["Browser"].ToString();
+                    logger.Browser = result.DataTableValue.Rows[i]["Browser"].ToString();
                 }
                 catch { }
                 try
                 {
-                    tTransaction.OS = result.DataTableValue.Rows[i]["OS"].ToString();
+                    logger.OS = result.DataTableValue.Rows[i]["OS"].ToString();
                 }
                 catch { }
                 try
                 {
-                    tTransaction.Url = result.DataTableValue.Rows[i]["Url"].ToString();
+                    logger.Url = result.DataTableValue.Rows[i]["Url"].ToString();
                 }
                 catch { }
                 try
                 {
-                    tTransaction.Username = result.DataTableValue.Rows[i]["Username"].ToString();
+                    logger.Username = result.DataTableValue.Rows[i]["Username"].ToString();
                 }
                 catch { }
                 try
                 {
-                    tTransaction.Browser = result.DataTableValue.Rows[i]["Browser"].ToString();
+                    logger.Browser = result.DataTableValue.Rows[i]["Browser"].ToString();
                 }
                 catch { }
                 try
                 {
-                    tTransaction.DateAdded = (DateTime?)result.DataTableValue.Rows[i]["DateAdded"];
+                    logger.DateAdded = (DateTime?)result.DataTableValue.Rows[i]["DateAdded"];
                 }
                 catch { }
                 try
                 {
-                    tTransaction.ExceptionMessage = result.DataTableValue.Rows[i]["ExceptionMessage"].ToString();
+                    logger.ExceptionMessage = result.DataTableValue.Rows[i]["ExceptionMessage"].ToString();
                 }
                 catch { }
                 try
                 {
-                    tTransaction.ExceptionStackTrace = result.DataTableValue.Rows[i]["ExceptionStackTrace"].ToString();
+                    logger.ExceptionStackTrace = result.DataTableValue.Rows[i]["ExceptionStackTrace"].ToString();
                 }
                 catch { }
                 try
                 {
-                    tTransaction.LogTime = (DateTime?)result.DataTableValue.Rows[i]["LogTime"];
+                    logger.LogTime = (DateTime?)result.DataTableValue.Rows[i]["LogTime"];
                 }
                 catch { }
                 try
                 {
-                    tTransaction.IP = result.DataTableValue.Rows[i]["IP"].ToString();
+                    logger.IP = result.DataTableValue.Rows[i]["IP"].ToString();
                 }
                 catch { }
-                tTransactions.Add(tTransaction);
+                loggers.Add(logger);
             }
             
             // Here the option value is the UserName rather than the Id, matching the UserName
             // filter of this action.
             List<string> users = new List<string>();
-            var vv = dataccess.GetData("select Id,UserName from [dbo].[AspNetUsers]with(nolock)", null);
-            for (int i = 0; i < vv.DataTableValue.Rows.Count; i++)
+            var usersData = dataccess.GetData("select Id,UserName from [dbo].[AspNetUsers]with(nolock)", null);
+            for (int i = 0; i < usersData.DataTableValue.Rows.Count; i++)
             {
-                users.Add(vv.DataTableValue.Rows[i][1].ToString());
+                users.Add(usersData.DataTableValue.Rows[i][1].ToString());
             }
             ViewBag.ToUserId = users.Select(a => new Microsoft.AspNetCore.Mvc.Rendering.SelectListItem() { Text = a, Value = a.ToString() });
 
 
-            return View(tTransactions);
+            return View(loggers);
         }
 
 
@@ -650,16 +650,16 @@ namespace TORSATRA.Controllers
             }
             if (transactionid != null)
             {
-                DataAccess b = new DataAccess();
-                var vv = b.GetData($"select WorkFlowRunId from tbltransaction with(nolock) where transactionid=@tid",
+                DataAccess dataAccess = new DataAccess();
+                var result = dataAccess.GetData($"select WorkFlowRunId from tbltransaction with(nolock) where transactionid=@tid",
                     new[] { new SqlParameter("tid", transactionid) });
                 // A transaction with no row, or with a NULL WorkFlowRunId, yields an empty result
                 // rather than an ignored filter.
-                if (vv.DataTableValue != null && vv.DataTableValue.Rows.Count>0 && !vv.DataTableValue.Rows[0].IsNull(0))
+                if (result.DataTableValue != null && result.DataTableValue.Rows.Count>0 && !result.DataTableValue.Rows[0].IsNull(0))
                 {
                     // Only the first row is used, since transactionid is expected to match at most
                     // one transaction.
-                    wfrds = wfrds.Where(r => r.WorkFlowRunLogId==(long)vv.DataTableValue.Rows[0][0])
+                    wfrds = wfrds.Where(r => r.WorkFlowRunLogId==(long)result.DataTableValue.Rows[0][0])
                         .Include(r => r.WorkFlowRunLogDetailses);
                 }
                 else
@@ -671,19 +671,19 @@ namespace TORSATRA.Controllers
             }
             if (phone != null)
             {
-                DataAccess b = new DataAccess();
+                DataAccess dataAccess = new DataAccess();
                 // The procedure can return several run ids for one phone, and all of them are
                 // kept.
-                var vv = b.GetData($"sp_getWFRIDFromPhone @phone",
+                var result = dataAccess.GetData($"sp_getWFRIDFromPhone @phone",
                     new[] { new SqlParameter("@phone", phone) });
                 // A NULL run id is skipped in any row; with no run id left the list is empty.
-                if (vv.DataTableValue != null && vv.DataTableValue.Rows.Count > 0)
+                if (result.DataTableValue != null && result.DataTableValue.Rows.Count > 0)
                 {
                     List<long> ids = new List<long>();
-                    for (int i = 0; i < vv.DataTableValue.Rows.Count; i++)
+                    for (int i = 0; i < result.DataTableValue.Rows.Count; i++)
                     {
-                        if (!vv.DataTableValue.Rows[i].IsNull(0))
-                            ids.Add((long)vv.DataTableValue.Rows[i][0]);
+                        if (!result.DataTableValue.Rows[i].IsNull(0))
+                            ids.Add((long)result.DataTableValue.Rows[i][0]);
                     }
                     wfrds = wfrds.Where(r => ids.Contains(r.WorkFlowRunLogId))
                         .Include(r => r.WorkFlowRunLogDetailses);
@@ -771,22 +771,22 @@ namespace TORSATRA.Controllers
         [HttpPost]
         public ActionResult GetTransactionData(long id)
         {
-            DataAccess b = new DataAccess();
-            var t = b.GetData($"sp_getTransactionDetails @tid",
+            DataAccess dataAccess = new DataAccess();
+            var result = dataAccess.GetData($"sp_getTransactionDetails @tid",
                 new[] { new SqlParameter("tid", id) });
 
-            List<string> ll = new List<string>();
-            if (t.DataTableValue != null && t.DataTableValue.Rows.Count > 0)
+            List<string> namesAndValues = new List<string>();
+            if (result.DataTableValue != null && result.DataTableValue.Rows.Count > 0)
             {
-                for (int i = 0; i < t.DataTableValue.Columns.Count; i++)
+                for (int i = 0; i < result.DataTableValue.Columns.Count; i++)
                 {
-                    if (!t.DataTableValue.Rows[0].IsNull(i))
+                    if (!result.DataTableValue.Rows[0].IsNull(i))
                     {
-                        ll.AddRange(new[] {t.DataTableValue.Columns[i].ColumnName,t.DataTableValue.Rows[0][i].ToString()});
+                        namesAndValues.AddRange(new[] {result.DataTableValue.Columns[i].ColumnName,result.DataTableValue.Rows[0][i].ToString()});
                     }
                 }
             }
-            return Json(ll);
+            return Json(namesAndValues);
         }
 
         /// <summary>
@@ -795,7 +795,7 @@ namespace TORSATRA.Controllers
         /// </summary>
         private string GetInputData(WorkFlowTrace t)
         {
-            if (t.data.WorkFlowTypeId == 4)
+            if (t.data.WorkFlowTypeId == (int)SharedLogic.WorkFlowType.Database_object)
             {
                 var wfrd = _context.DatabaseRunLogDetailses.FirstOrDefault(r =>
                     r.WorkFlowRunLogDetailsId == t.data.WorkFlowRunLogDetailsId);
@@ -805,7 +805,7 @@ namespace TORSATRA.Controllers
                 }
                 return wfrd.InputData+"@@@"+wfrd.ResultData;
             }
-            if (t.data.WorkFlowTypeId == 2)
+            if (t.data.WorkFlowTypeId == (int)SharedLogic.WorkFlowType.Webservice)
             {
                 var wfrd = _context.WebServiceRunLogDetails.FirstOrDefault(r =>
                     r.WorkFlowRunLogDetailsId == t.data.WorkFlowRunLogDetailsId);
@@ -815,7 +815,7 @@ namespace TORSATRA.Controllers
                 }
                 return wfrd.InputData + "@@@" + wfrd.ResultData;
             }
-            if (t.data.WorkFlowTypeId == 5)
+            if (t.data.WorkFlowTypeId == (int)SharedLogic.WorkFlowType.ShoppingPage)
             {
                 var wfrd = _context.ShoppingPageRunLogDetailses.FirstOrDefault(r =>
                     r.WorkFlowRunLogDetailsId == t.data.WorkFlowRunLogDetailsId);
@@ -833,8 +833,7 @@ namespace TORSATRA.Controllers
             {
                 // A null id makes .Value throw and returns "". An int with no matching enum member
                 // does not throw. ToString then returns the number itself, for example "7".
-                var typee = (SharedLogic.WorkFlowType) workFlowTypeId.Value;
-                return typee.ToString();
+                return ((SharedLogic.WorkFlowType) workFlowTypeId.Value).ToString();
             }
             catch (Exception e)
             {
