@@ -127,11 +127,11 @@ namespace TORSATRA.Controllers
                 while (!parser.EndOfData)
                 {
                     string[] row = parser.ReadFields();
-                    Data.UnregisterCustomer obj = new Data.UnregisterCustomer();
+                    Data.UnregisterCustomer customer = new Data.UnregisterCustomer();
 
                     try
                     {
-                        obj.Name = row[0].Trim().Replace(",", "").Replace("+", "").Replace("\"", "").Replace("ك", "ک").Replace("ي", "ی");
+                        customer.Name = row[0].Trim().Replace(",", "").Replace("+", "").Replace("\"", "").Replace("ك", "ک").Replace("ي", "ی");
                     }
                     catch
                     {
@@ -140,7 +140,7 @@ namespace TORSATRA.Controllers
 
                     try
                     {
-                        obj.Family = row[1].Trim().Replace(",", "").Replace("+", "").Replace("\"", "").Replace("ك", "ک").Replace("ي", "ی");
+                        customer.Family = row[1].Trim().Replace(",", "").Replace("+", "").Replace("\"", "").Replace("ك", "ک").Replace("ي", "ی");
                     }
                     catch
                     {
@@ -149,7 +149,7 @@ namespace TORSATRA.Controllers
 
                     try
                     {
-                        obj.PhoneNumber = GetPhoneNumber(row[2]);
+                        customer.PhoneNumber = GetPhoneNumber(row[2]);
                     }
                     catch
                     {
@@ -159,7 +159,7 @@ namespace TORSATRA.Controllers
                     try
                     {
 
-                        obj.Age = GetAge(row[3]);
+                        customer.Age = GetAge(row[3]);
                     }
                     catch
                     {
@@ -168,7 +168,7 @@ namespace TORSATRA.Controllers
 
                     try
                     {
-                        obj.IsMan = GetIsMan(row[4]);
+                        customer.IsMan = GetIsMan(row[4]);
                     }
                     catch
                     {
@@ -177,13 +177,13 @@ namespace TORSATRA.Controllers
 
                     try
                     {
-                        obj.Row = counter++;
+                        customer.Row = counter++;
                     }
                     catch
                     {
 
                     }
-                    result.Add(obj);
+                    result.Add(customer);
                 }
             }
             return result;
@@ -200,22 +200,22 @@ namespace TORSATRA.Controllers
                     int counter = 1;
                     while (reader.Read())
                     {
-                        Data.UnregisterCustomer obj = new Data.UnregisterCustomer();
+                        Data.UnregisterCustomer customer = new Data.UnregisterCustomer();
                         try
                         {
-                            obj.Name = reader.GetValue(0).ToString().Trim().Replace(",", "").Replace("+", "").Replace("\"", "").Replace("ك", "ک").Replace("ي", "ی");
+                            customer.Name = reader.GetValue(0).ToString().Trim().Replace(",", "").Replace("+", "").Replace("\"", "").Replace("ك", "ک").Replace("ي", "ی");
                         }
                         catch
                         {
 
                         }
-                        if (obj.Name != null && obj.Name.ToLower() == "name")
+                        if (customer.Name != null && customer.Name.ToLower() == "name")
                         {
                             continue;
                         }
                         try
                         {
-                            obj.Family = reader.GetValue(1).ToString().Trim().Replace(",", "").Replace("+", "").Replace("\"", "").Replace("ك", "ک").Replace("ي", "ی");
+                            customer.Family = reader.GetValue(1).ToString().Trim().Replace(",", "").Replace("+", "").Replace("\"", "").Replace("ك", "ک").Replace("ي", "ی");
                         }
                         catch
                         {
@@ -224,7 +224,7 @@ namespace TORSATRA.Controllers
 
                         try
                         {
-                            obj.PhoneNumber = GetPhoneNumber(reader.GetValue(2).ToString());
+                            customer.PhoneNumber = GetPhoneNumber(reader.GetValue(2).ToString());
                         }
                         catch
                         {
@@ -234,7 +234,7 @@ namespace TORSATRA.Controllers
                         try
                         {
 
-                            obj.Age = GetAge(reader.GetValue(3).ToString());
+                            customer.Age = GetAge(reader.GetValue(3).ToString());
                         }
                         catch
                         {
@@ -243,7 +243,7 @@ namespace TORSATRA.Controllers
 
                         try
                         {
-                            obj.IsMan = GetIsMan(reader.GetValue(4).ToString());
+                            customer.IsMan = GetIsMan(reader.GetValue(4).ToString());
                         }
                         catch
                         {
@@ -252,13 +252,13 @@ namespace TORSATRA.Controllers
 
                         try
                         {
-                            obj.Row = counter++;
+                            customer.Row = counter++;
                         }
                         catch
                         {
 
                         }
-                        lstResult.Add(obj);
+                        lstResult.Add(customer);
                     }
                 } while (reader.NextResult());
             }

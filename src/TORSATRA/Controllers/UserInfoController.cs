@@ -27,7 +27,7 @@ namespace TORSATRA.Controllers
             ResultOfDatabase rd = da.GetData("sp_getUserInfo @userId",
             new SqlParameter[] { new SqlParameter("userId", SharedLogic.GetUserId(User)) });
 
-            List<UserInfo> l = new List<UserInfo>();
+            List<UserInfo> users = new List<UserInfo>();
             if (rd.DataTableValue != null && rd.DataTableValue.Rows.Count > 0)
             {
                 for (int i = 0; i < rd.DataTableValue.Rows.Count; i++)
@@ -137,12 +137,12 @@ namespace TORSATRA.Controllers
                     {
 
                     }
-                    l.Add(u);
+                    users.Add(u);
                 }
             }
 
 
-            return View(l);
+            return View(users);
         }
         [HttpPost]
         [AutoValidateAntiforgeryToken]
