@@ -82,8 +82,7 @@ namespace TORSATRA.Hubs
 	        var userid = "";
 	        try
 	        {
-	            var useridResult = await getUserIdAsync();
-	            userid = useridResult;
+	            userid = await getUserIdAsync();
 	        }
 	        catch (Exception)
 	        {
@@ -135,18 +134,18 @@ namespace TORSATRA.Hubs
 	            } else
 	            {
 	                _logger.LogInformation("ConnectionHub-getUserId=>_cache not found");
-	                var t = await _context.MobileSessionDatas.Where(r => r.Token.ToString().ToLower() == headerToken.ToString().ToLower().Replace("\"", "") && r.IsDeleted == false && r.ExpDate >= DateTime.Now).SingleOrDefaultAsync();
-	                if (t != null)
+	                var session = await _context.MobileSessionDatas.Where(r => r.Token.ToString().ToLower() == headerToken.ToString().ToLower().Replace("\"", "") && r.IsDeleted == false && r.ExpDate >= DateTime.Now).SingleOrDefaultAsync();
+	                if (session != null)
 	                {
 	                    _logger.LogInformation("ConnectionHub-getUserId=>_cache set from db");
 	                    mobileLoginData = new MobileLoginData
 	                    {
-	                        Token = t.Token.ToString(),
+	                        Token = session.Token.ToString(),
 	                        login = true,
 	                        UserName = headerUserName,
-	                        UserId = t.UserId
+	                        UserId = session.UserId
 	                    };
-	                    _cache.Set(headerToken.ToString(), JsonConvert.SerializeObject(mobileLoginData), t.ExpDate);
+	                    _cache.Set(headerToken.ToString(), JsonConvert.SerializeObject(mobileLoginData), session.ExpDate);
 	                    return mobileLoginData.UserId;
 	                }
 	                _logger.LogInformation("ConnectionHub-getUserId=>not found at db");
@@ -221,8 +220,8 @@ namespace TORSATRA.Hubs
 	            && r.DateAdded >= yesterday && r.Deliverd == false && r.IsNotif).ToList();
 	            foreach (var item in ms)
 	            {
-	                var ct = Guid.NewGuid().ToString();
-	                await SendMessage(ct, userid, item.MessageDetailsId, item.Title, item.Body);
+	                var uniqueId = Guid.NewGuid().ToString();
+	                await SendMessage(uniqueId, userid, item.MessageDetailsId, item.Title, item.Body);
 	            }
 
 	        }
