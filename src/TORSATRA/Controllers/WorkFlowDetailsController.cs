@@ -288,8 +288,8 @@ namespace TORSATRA.Controllers
                     {
                         _context.WorkFlowDetailsDefaultParameters.RemoveRange(dParameters);
                     }
-                    // The new rows use the route id, which line 229 has already tied to the posted
-                    // WorkFlowDetailsId.
+                    // The new rows use the route id, which the check above has already tied to the
+                    // posted WorkFlowDetailsId.
                     if (webservices != null && webservices.Length > 0)
                     {
                         for (int i = 0; i < webservices.Length; i++)
