@@ -28,9 +28,8 @@ namespace TORSATRA.Controllers
         }
         public IActionResult Plan()
         {
-            Data.DataAccess D = new Data.DataAccess();
-            List<SqlParameter> li = new List<SqlParameter>();
-            var r = D.GetData("sp_GetMLMPlan", null);
+            Data.DataAccess dataAccess = new Data.DataAccess();
+            var r = dataAccess.GetData("sp_GetMLMPlan", null);
             List<MLMPlan> pr = new List<MLMPlan>();
             for (int i = 0; i < r.DataTableValue.Rows.Count; i++)
             {
@@ -63,39 +62,38 @@ namespace TORSATRA.Controllers
         [AutoValidateAntiforgeryToken]
         public IActionResult RunMLMNow()
         {
-            Data.DataAccess D = new Data.DataAccess();
-            D.ProccessSqlValue("CalcMLM", null, System.Data.CommandType.StoredProcedure);
+            Data.DataAccess dataAccess = new Data.DataAccess();
+            dataAccess.ProccessSqlValue("CalcMLM", null, System.Data.CommandType.StoredProcedure);
             // Redirecting after the post means a browser refresh reloads the run list and does not
             // start another calculation.
             return RedirectToAction("Runner");
         }
         public IActionResult Runner()
         {
-            Data.DataAccess D = new Data.DataAccess();
-            List<SqlParameter> li = new List<SqlParameter>();
-            var r = D.GetData("sp_GetMLMRunner", null);
-            List<MLMRunnerData> p = new List<MLMRunnerData>();
+            Data.DataAccess dataAccess = new Data.DataAccess();
+            var r = dataAccess.GetData("sp_GetMLMRunner", null);
+            List<MLMRunnerData> runners = new List<MLMRunnerData>();
             for (int i = 0; i < r.DataTableValue.Rows.Count; i++)
             {
-                MLMRunnerData T = new MLMRunnerData();
-                try { T.MLMRunner = (long)r.DataTableValue.Rows[i]["MLMRunner"]; } catch { }
-                try { T.FromTransactionId = (long?)r.DataTableValue.Rows[i]["FromTransactionId"]; } catch { }
-                try { T.ToTransactionId = (long?)r.DataTableValue.Rows[i]["ToTransactionId"]; } catch { }
-                try { T.DateAdded = (DateTime?)r.DataTableValue.Rows[i]["DateAdded"]; } catch { }
-                try { T.FinishDate = (DateTime?)r.DataTableValue.Rows[i]["FinishDate"]; } catch { }
-                try { T.SumCredit = (long?)r.DataTableValue.Rows[i]["SumCredit"]; } catch { }
-                try { T.SumPerson = (long?)r.DataTableValue.Rows[i]["SumPerson"]; } catch { }
-                try { T.MLMPlanId = (int?)r.DataTableValue.Rows[i]["MLMPlanId"]; } catch { }
+                MLMRunnerData runner = new MLMRunnerData();
+                try { runner.MLMRunner = (long)r.DataTableValue.Rows[i]["MLMRunner"]; } catch { }
+                try { runner.FromTransactionId = (long?)r.DataTableValue.Rows[i]["FromTransactionId"]; } catch { }
+                try { runner.ToTransactionId = (long?)r.DataTableValue.Rows[i]["ToTransactionId"]; } catch { }
+                try { runner.DateAdded = (DateTime?)r.DataTableValue.Rows[i]["DateAdded"]; } catch { }
+                try { runner.FinishDate = (DateTime?)r.DataTableValue.Rows[i]["FinishDate"]; } catch { }
+                try { runner.SumCredit = (long?)r.DataTableValue.Rows[i]["SumCredit"]; } catch { }
+                try { runner.SumPerson = (long?)r.DataTableValue.Rows[i]["SumPerson"]; } catch { }
+                try { runner.MLMPlanId = (int?)r.DataTableValue.Rows[i]["MLMPlanId"]; } catch { }
 
                 // MLMRunner stays 0 when its cast failed or the value is not positive, and such
                 // rows are left out of the list.
-                if (T.MLMRunner > 0)
+                if (runner.MLMRunner > 0)
                 {
-                    p.Add(T);
+                    runners.Add(runner);
                 }
             }
 
-            return View(p);
+            return View(runners);
         }
 
         public IActionResult Introducer()
@@ -109,10 +107,10 @@ namespace TORSATRA.Controllers
         }
         private void LoadIntroducerData(string userid)
         {
-            TORSATRA.Data.DataAccess D = new Data.DataAccess();
+            TORSATRA.Data.DataAccess dataAccess = new Data.DataAccess();
             if (!string.IsNullOrEmpty(userid))
             {
-                var res = D.GetData("exec sp_getCurrentUserIntroducer @userid", new SqlParameter[] { new SqlParameter("@userid", userid) });
+                var res = dataAccess.GetData("exec sp_getCurrentUserIntroducer @userid", new SqlParameter[] { new SqlParameter("@userid", userid) });
                 if (res != null && res.DataTableValue.Rows.Count > 0)
                 {
 
@@ -129,31 +127,31 @@ namespace TORSATRA.Controllers
                 }
             }
             List<string[]> Collection = new List<string[]>();
-            var T = D.GetData("exec sp_GetIntroduceData", null);
-            if (T != null && T.DataTableValue.Rows.Count > 0)
+            var introduceData = dataAccess.GetData("exec sp_GetIntroduceData", null);
+            if (introduceData != null && introduceData.DataTableValue.Rows.Count > 0)
             {
-                for(int i=0;i<T.DataTableValue.Rows.Count;i++)
+                for(int i=0;i<introduceData.DataTableValue.Rows.Count;i++)
                 {
                     // Each overview row keeps the first three result columns by position, as
                     // strings, in the order they come back.
-                    Collection.Add(new string[] { T.DataTableValue.Rows[i][0].ToString(), T.DataTableValue.Rows[i][1].ToString(), T.DataTableValue.Rows[i][2].ToString() });
+                    Collection.Add(new string[] { introduceData.DataTableValue.Rows[i][0].ToString(), introduceData.DataTableValue.Rows[i][1].ToString(), introduceData.DataTableValue.Rows[i][2].ToString() });
                 }
             }
             ViewBag.Collection = Collection;
-            List<KeyValuePair<string, string>> A = new List<KeyValuePair<string, string>>();
-            var U = D.GetData("select Id,UserName from [dbo].[AspNetUsers]", null);
-            for (int i = 0; i < U.DataTableValue.Rows.Count; i++)
+            List<KeyValuePair<string, string>> users = new List<KeyValuePair<string, string>>();
+            var usersData = dataAccess.GetData("select Id,UserName from [dbo].[AspNetUsers]", null);
+            for (int i = 0; i < usersData.DataTableValue.Rows.Count; i++)
             {
                 // Key holds the UserName, which becomes the item text. Value holds the Id, which
                 // becomes the posted value.
-                A.Add(new KeyValuePair<string, string>(U.DataTableValue.Rows[i][1].ToString(), U.DataTableValue.Rows[i][0].ToString()));
+                users.Add(new KeyValuePair<string, string>(usersData.DataTableValue.Rows[i][1].ToString(), usersData.DataTableValue.Rows[i][0].ToString()));
             }
 
 
 
             // Selected keeps the submitted user chosen in the picker after a post. On the first
             // GET userid is null and no item is selected.
-            ViewBag.Users = A.Select(a => new Microsoft.AspNetCore.Mvc.Rendering.SelectListItem()
+            ViewBag.Users = users.Select(a => new Microsoft.AspNetCore.Mvc.Rendering.SelectListItem()
             {
                 Text = a.Key,
                 Value = a.Value.ToString(),
@@ -170,15 +168,15 @@ namespace TORSATRA.Controllers
             {
                 // Key tells whether the introducer is accepted. Value carries the message shown
                 // when it is not.
-                var R = SharedLogic.IsValidIntroducer(Introducer, false, username);
-                if(R.Key==true)
+                var validation = SharedLogic.IsValidIntroducer(Introducer, false, username);
+                if(validation.Key==true)
                 {
                     SharedLogic.SubmitIntroducer(Introducer, username);
                     ViewBag.Info="معرف شما با موفقیت ثبت شد.";
                 }
                 else
                 {
-                    ViewBag.IntroducerError = R.Value;
+                    ViewBag.IntroducerError = validation.Value;
                 }
             }
             else
@@ -193,11 +191,11 @@ namespace TORSATRA.Controllers
         }
         private string getuserId(string username)
         {
-            TORSATRA.Data.DataAccess D = new Data.DataAccess();
-            var R = D.GetData("select top 1 Id from AspNetUsers where UserName=@user or Email=@user", new SqlParameter[] { new SqlParameter("@user", username) });
+            TORSATRA.Data.DataAccess dataAccess = new Data.DataAccess();
+            var result = dataAccess.GetData("select top 1 Id from AspNetUsers where UserName=@user or Email=@user", new SqlParameter[] { new SqlParameter("@user", username) });
             try
             {
-                return R.DataTableValue.Rows[0][0].ToString();
+                return result.DataTableValue.Rows[0][0].ToString();
             }
             catch (Exception)
             {
