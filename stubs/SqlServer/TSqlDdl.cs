@@ -169,8 +169,7 @@ namespace SqlServerStandIn
             foreach (var (s, e) in elems)
             {
                 int a = s;
-                string cname = null;
-                if (t[a].Is("CONSTRAINT")) { cname = t[a + 1].V; a += 2; }
+                if (t[a].Is("CONSTRAINT")) a += 2;
                 if (t[a].Is("PRIMARY"))
                 {
                     if (identityPk) continue;
@@ -286,7 +285,7 @@ namespace SqlServerStandIn
             F(db, "getdate_", a => DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff", Inv) + "0000", false);
             F(db, "getutcdate_", a => DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss.fff", Inv) + "0000", false);
             F(db, "newid_", a => Guid.NewGuid().ToString("D").ToUpperInvariant(), false);
-            F(db, "len_", a => a[0] == null ? null : (object)(long)S(a[0]).TrimEnd(' ').Length);
+            F(db, "len_", a => a[0] == null ? null : (long)S(a[0]).TrimEnd(' ').Length);
             F(db, "charindex_", a =>
             {
                 if (a[0] == null || a[1] == null) return null;
