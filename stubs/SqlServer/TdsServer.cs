@@ -282,12 +282,12 @@ namespace SqlServerStandIn
             }
             Dictionary<string, Var> penv = null;
             int ret = 0;
-            bool ok2 = Run(w, () =>
+            bool procOk = Run(w, () =>
             {
                 var args = ps.Select(p => (string.IsNullOrEmpty(p.Name) ? null : p.Name, Conv.ToDb(p.Value), p.Type, p.Output)).ToList();
                 ret = engine.RunProc(proc, args, w, out penv);
             }, 0xFE);
-            if (!ok2) return;
+            if (!procOk) return;
             w.ReturnStatus(ret);
             for (int i = 0; i < ps.Count; i++)
             {
