@@ -104,7 +104,7 @@ namespace TORSATRA.Controllers
 
             if (!string.IsNullOrEmpty(inputTextSample))
             {
-                if (WebServiceMethodTypeId == 8 || WebServiceMethodTypeId == 7)
+                if (WebServiceMethodTypeId == (int)SharedLogic.WebServiceMethodType.post_xml_application || WebServiceMethodTypeId == (int)SharedLogic.WebServiceMethodType.post_xml_text)
                 {
                     // Example: "<a><#id></a>" splits into "a", "#id" and "/a"; only "#id" is kept,
                     // and it keeps its # because these types store the trimmed piece unchanged.
@@ -126,8 +126,8 @@ namespace TORSATRA.Controllers
                         newInputParam.WebServiceMethodId = WebServiceMethodId;
                         // For types 7 and 8 the name keeps its marker; for other types every # and
                         // $ is removed from the name, not just the first one.
-                        newInputParam.ParamName = WebServiceMethodTypeId == 8 || WebServiceMethodTypeId == 7 ? restVarItem.Trim() : restVarItem.Replace("#", "").Replace("$", "").Trim();
-                        newInputParam.ParamTypeId = restVarItem.Trim().StartsWith("#") ? 1 : 2;
+                        newInputParam.ParamName = WebServiceMethodTypeId == (int)SharedLogic.WebServiceMethodType.post_xml_application || WebServiceMethodTypeId == (int)SharedLogic.WebServiceMethodType.post_xml_text ? restVarItem.Trim() : restVarItem.Replace("#", "").Replace("$", "").Trim();
+                        newInputParam.ParamTypeId = restVarItem.Trim().StartsWith("#") ? (int)SharedLogic.ParameterType.Number : (int)SharedLogic.ParameterType.@string;
                         newInputParam.IsInput = true;
                         newInputParam.IsBodyParam = true;
                         _context.WebServiceParams.Add(newInputParam);
@@ -149,7 +149,7 @@ namespace TORSATRA.Controllers
                     {
                         var newInputParam = new WebServiceParam();
                         newInputParam.WebServiceMethodId = WebServiceMethodId;
-                        newInputParam.ParamTypeId = restVarItem.Trim().StartsWith("#") ? 1 : 2;
+                        newInputParam.ParamTypeId = restVarItem.Trim().StartsWith("#") ? (int)SharedLogic.ParameterType.Number : (int)SharedLogic.ParameterType.@string;
                         newInputParam.ParamName = restVarItem.Trim().Replace("#", "").Replace("$", "");
                         newInputParam.IsInput = false;
                         newInputParam.IsBodyParam = true;
