@@ -158,8 +158,7 @@ namespace TORSATRA.Controllers
         [ValidateAntiForgeryToken]
         public async Task<IActionResult> DeleteConfirmed(int id)
         {
-            // FindAsync returns null for an unknown id, and that null is passed straight to
-            // Remove.
+            // FindAsync returns null for an unknown id, which answers 404.
             var routConfig = await _context.RoutConfigs.FindAsync(id);
             if (routConfig == null)
             {

@@ -180,8 +180,7 @@ namespace TORSATRA.Controllers
         [ValidateAntiForgeryToken]
         public async Task<IActionResult> DeleteConfirmed(long id)
         {
-            // FindAsync returns null for an unknown id, and Remove is called on that result
-            // without a check.
+            // FindAsync returns null for an unknown id, which answers 404.
             var shoppingPageRunLogDetails = await _context.ShoppingPageRunLogDetailses.FindAsync(id);
             if (shoppingPageRunLogDetails == null)
             {

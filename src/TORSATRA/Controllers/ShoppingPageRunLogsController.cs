@@ -169,7 +169,7 @@ namespace TORSATRA.Controllers
         [ValidateAntiForgeryToken]
         public async Task<IActionResult> DeleteConfirmed(long id)
         {
-            // An unknown id yields null, and Remove is called with that result without a check.
+            // An unknown id yields null, which answers 404.
             var shoppingPageRunLog = await _context.ShoppingPageRunLogs.FindAsync(id);
             if (shoppingPageRunLog == null)
             {

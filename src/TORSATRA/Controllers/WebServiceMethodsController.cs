@@ -250,7 +250,7 @@ namespace TORSATRA.Controllers
         [ValidateAntiForgeryToken]
         public async Task<IActionResult> DeleteConfirmed(int id)
         {
-            // A missing id gives FindAsync null, and Remove is then called with that null.
+            // A missing id gives FindAsync null, which answers 404.
             var webServiceMethod = await _context.WebServiceMethods.FindAsync(id);
             if (webServiceMethod == null)
             {

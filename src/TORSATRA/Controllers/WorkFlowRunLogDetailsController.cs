@@ -186,8 +186,8 @@ namespace TORSATRA.Controllers
         [ValidateAntiForgeryToken]
         public async Task<IActionResult> DeleteConfirmed(long id)
         {
-            // A second post for an id that is already deleted makes FindAsync return null, and
-            // there is no null check before Remove.
+            // A second post for an id that is already deleted makes FindAsync return null, which
+            // answers 404.
             var workFlowRunLogDetails = await _context.WorkFlowRunLogDetailses.FindAsync(id);
             if (workFlowRunLogDetails == null)
             {
